@@ -23,6 +23,15 @@ namespace telviTo
         private void ReleaseResources() { }
 
         /// <summary>
+        /// ALog初期化(グローバルログのオープン)
+        /// </summary>
+        /// <returns>ALog側の返し値</returns>
+        public override int ALogStart()
+        {
+            return GLogOpen();
+        }
+
+        /// <summary>
         /// プロセス単位のカウンター情報機能(カウントアップ用のログ出力)
         /// </summary>
         /// <param name="glogKey">GLogKey</param>
@@ -34,6 +43,30 @@ namespace telviTo
         {
             // The enum is cast to its int value for the base overload that takes an int.
             return base.GLogCountUp((int)glogKey, strKey, count);
+        }
+
+        /// <summary>
+        /// プロセス単位のカウンター情報機能(1回のカウントアップ)
+        /// </summary>
+        /// <param name="glogKey">GLogKey</param>
+        /// <returns>処理結果</returns>
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool GLogCountUp(GLogKey glogKey)
+        {
+            return GLogCountUp(glogKey, "", 1);
+        }
+
+        /// <summary>
+        /// ダイアログ表示回数のカウントアップ
+        /// </summary>
+        /// <param name="dialogKey">NmeDialogCount</param>
+        /// <param name="strKey">追加情報</param>
+        /// <param name="count">カウント数</param>
+        /// <returns>処理結果</returns>
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool GLogCountUp(NmeDialogCount dialogKey, string strKey, int count)
+        {
+            return base.GLogCountUp((int)dialogKey, strKey, count);
         }
 
         /// <summary>
