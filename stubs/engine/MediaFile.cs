@@ -1,0 +1,135 @@
+// Stand-in for the native engine's media reader. Frames are not decoded: a movie's length,
+// frame size and frame rate are read from its MP4/MOV boxes (mvhd, tkhd, mdhd, hdlr, stts);
+// a file without them is not a supported movie.
+using System;
+using System.IO;
+using System.Text;
+
+internal sealed class MovieInfo
+{
+    public long Duration;
+    public double FrameRate;
+    public int Width;
+    public int Height;
+}
+
+internal unsafe partial class Module1
+{
+    internal static MovieInfo ReadMovieInfo(string strPath)
+    {
+        try
+        {
+            using (BinaryReader reader = new BinaryReader(File.OpenRead(strPath)))
+            {
+                MovieInfo info = new MovieInfo();
+                bool found = ReadBoxes(reader, reader.BaseStream.Length, info, false);
+                return found && info.Duration > 0 ? info : null;
+            }
+        }
+        catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is ArgumentException || e is NotSupportedException)
+        {
+            return null;
+        }
+    }
+
+    private static uint ReadUInt32BE(BinaryReader reader)
+    {
+        byte[] b = reader.ReadBytes(4);
+        if (b.Length < 4)
+            throw new EndOfStreamException();
+        return ((uint)b[0] << 24) | ((uint)b[1] << 16) | ((uint)b[2] << 8) | b[3];
+    }
+
+    private static ulong ReadUInt64BE(BinaryReader reader)
+    {
+        return ((ulong)ReadUInt32BE(reader) << 32) | ReadUInt32BE(reader);
+    }
+
+    /// <summary>Walks the boxes up to end; returns whether mvhd was found.</summary>
+    private static bool ReadBoxes(BinaryReader reader, long end, MovieInfo info, bool bVideoTrack)
+    {
+        bool found = false;
+        uint mediaTimescale = 0;
+        while (reader.BaseStream.Position + 8 <= end)
+        {
+            long start = reader.BaseStream.Position;
+            long size = ReadUInt32BE(reader);
+            string type = Encoding.ASCII.GetString(reader.ReadBytes(4));
+            if (size == 1)
+                size = (long)ReadUInt64BE(reader);
+            else if (size == 0)
+                size = end - start;
+            if (size < 8 || start + size > end)
+                break;
+            long boxEnd = start + size;
+            switch (type)
+            {
+            case "moov":
+            case "trak":
+            case "mdia":
+            case "minf":
+            case "stbl":
+                if (type == "trak")
+                    bVideoTrack = IsVideoTrack(reader, boxEnd);
+                found |= ReadBoxes(reader, boxEnd, info, bVideoTrack);
+                break;
+            case "mvhd":
+            {
+                int version = reader.ReadByte();
+                reader.ReadBytes(3 + (version == 1 ? 16 : 8));
+                uint timescale = ReadUInt32BE(reader);
+                ulong duration = version == 1 ? ReadUInt64BE(reader) : ReadUInt32BE(reader);
+                if (timescale != 0)
+                    info.Duration = (long)(duration * 10000000.0 / timescale);
+                found = true;
+                break;
+            }
+            case "tkhd":
+                if (bVideoTrack)
+                {
+                    reader.BaseStream.Position = boxEnd - 8;
+                    info.Width = (int)(ReadUInt32BE(reader) >> 16);
+                    info.Height = (int)(ReadUInt32BE(reader) >> 16);
+                }
+                break;
+            case "mdhd":
+            {
+                int version = reader.ReadByte();
+                reader.ReadBytes(3 + (version == 1 ? 16 : 8));
+                mediaTimescale = ReadUInt32BE(reader);
+                s_lastMediaTimescale = mediaTimescale;
+                break;
+            }
+            case "stts":
+                if (bVideoTrack)
+                {
+                    reader.ReadBytes(4);
+                    if (ReadUInt32BE(reader) > 0)
+                    {
+                        ReadUInt32BE(reader);
+                        uint delta = ReadUInt32BE(reader);
+                        if (delta != 0 && s_lastMediaTimescale != 0)
+                            info.FrameRate = (double)s_lastMediaTimescale / delta;
+                    }
+                }
+                break;
+            }
+            reader.BaseStream.Position = boxEnd;
+        }
+        return found;
+    }
+
+    [ThreadStatic]
+    private static uint s_lastMediaTimescale;
+
+    /// <summary>Looks ahead in a trak for an hdlr box of handler type "vide".</summary>
+    private static bool IsVideoTrack(BinaryReader reader, long end)
+    {
+        long position = reader.BaseStream.Position;
+        byte[] body = reader.ReadBytes((int)Math.Min(end - position, 1 << 20));
+        reader.BaseStream.Position = position;
+        string text = Encoding.ASCII.GetString(body);
+        int hdlr = text.IndexOf("hdlr", StringComparison.Ordinal);
+        return hdlr >= 0 && hdlr + 16 <= text.Length && text.Substring(hdlr + 12, 4) == "vide";
+    }
+}

@@ -1,0 +1,96 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using moviecreatormodel;
+using Xunit;
+
+public class StoryboardTests : IDisposable
+{
+    private const long Second = 10000000;
+    private readonly ModelFolder m_folder = new ModelFolder();
+
+    public void Dispose()
+    {
+        m_folder.Dispose();
+    }
+
+    private static List<string> Paths(CQuaroNex model)
+    {
+        return model.GetStoryBoardGuidList().Select(model.GetMediaPathByGuid).ToList();
+    }
+
+    [Fact]
+    public unsafe void StoryboardFromConfigIsRearrangedInStep()
+    {
+        string a = m_folder.File("a.jpg"), b = m_folder.File("b.jpg"), c = m_folder.File("c.jpg");
+        string missing = System.IO.Path.Combine(m_folder.Folder, "missing.jpg");
+        CQuaroNex model = new CQuaroNex(m_folder.Config("mode=movie", "image=" + a, "image=" + missing, "image=" + b, "image=" + c));
+        bool over = true;
+        var orgPaths = new List<string>();
+        Assert.True(model.SetupTimelineFromConfigForPreview(false, &over, orgPaths));
+        Assert.False(over);
+        Assert.Equal(new[] { missing }, model.GetMissingFileInConfigList());
+        Assert.Equal(new[] { a, b, c }, Paths(model));
+        Assert.Equal(3, orgPaths.Count);
+
+        model.MoveStoryboardObject(0, 3);
+        Assert.Equal(new[] { b, c, a }, Paths(model));
+        Guid copy = Guid.NewGuid();
+        Assert.Equal(eObjMngResultCode.kSucceed, model.CopyStoryboardObject(0, 1, copy));
+        Assert.Equal(copy, model.GetStoryBoardGuidList()[1]);
+        Assert.Equal(new[] { b, b, c, a }, Paths(model));
+        Assert.NotEqual(eObjMngResultCode.kSucceed, model.CopyStoryboardObject(7, 1, Guid.NewGuid()));
+        Assert.Equal(4, model.GetStoryBoardGuidList().Count);
+
+        Assert.True(model.DeleteStoryBoardObject(model.GetStoryBoardGuidList()[2]));
+        Assert.False(model.DeleteStoryBoardObject(Guid.NewGuid()));
+        Assert.Equal(new[] { b, b, a }, Paths(model));
+        Assert.True(model.DeleteStoryBoardObjects(model.GetStoryBoardGuidList().Take(2).ToList()));
+        Assert.Equal(new[] { a }, Paths(model));
+
+        // One image of 5 s and the 5 s tail colour box, which is not a storyboard item.
+        Assert.Equal(10 * Second, model.UpdateTimelineObject());
+        Assert.Equal(1, model.GetPlayTimeListCount());
+        model.Dispose();
+    }
+
+    [Fact]
+    public void PlayingIndexAndHeadSeekFollowTheTimeline()
+    {
+        CQuaroNex model = m_folder.SetupModel("image=" + m_folder.File("a.jpg"), "image=" + m_folder.File("b.jpg"), "image=" + m_folder.File("c.jpg"));
+        model.UpdateTimelineObject();
+        Assert.Equal(0, model.GetPlayingStoryboardIndex(0));
+        Assert.Equal(1, model.GetPlayingStoryboardIndex(5 * Second));
+        Assert.Equal(2, model.GetPlayingStoryboardIndex(100 * Second));
+        Assert.True(model.SeekToStoryboardHeadPosition(2));
+        Assert.Equal(10 * Second, model.GetSeek(eTargetObject.kTimeline));
+        Assert.False(model.SeekToStoryboardHeadPosition(3));
+        Assert.Equal(10 * Second, model.GetSeek(eTargetObject.ePlayer));
+    }
+
+    [Fact]
+    public unsafe void TimeSettingsSetTheImageLengths()
+    {
+        CQuaroNex model = m_folder.SetupModel("image=" + m_folder.File("a.jpg"), "image=" + m_folder.File("b.jpg"));
+        model.TimeSettingChange(eTimeSetting.kTimeByAudioMin, null);
+        Assert.Equal(2 * 3 * Second + 5 * Second, model.UpdateTimelineObject());
+        Guid second = model.GetStoryBoardGuidList()[1];
+        var textInfo = new List<CImageTextDurationInfo> { new CImageTextDurationInfo { keyGuid = second, range = eTextDispRange.kEnding, duration = 7 * Second } };
+        model.TimeSettingChange(eTimeSetting.kSlow, textInfo);
+        Assert.Equal(2 * 10 * Second + 5 * Second, model.UpdateTimelineObject());
+        model.TimeSettingChange(eTimeSetting.kFast, textInfo);
+        Assert.Equal(3 * Second + 7 * Second + 5 * Second, model.UpdateTimelineObject());
+
+        model.TransitionChange(eTransitionStyle.kTimeLapse);
+        model.TimelapseImageDurationChange(2000000);
+        model.TimeSettingChange(eTimeSetting.kTimelapsTimeByImages, null);
+        Assert.Equal(2 * 5 * 2000000 + 5 * Second, model.UpdateTimelineObject());
+
+        model.SetBgmTotalDuration(4 * Second);
+        long duration;
+        uint loops;
+        model.GetDurationAndLoopCountForAdjustBgm(&duration, &loops);
+        Assert.Equal(2 * Second, duration);
+        Assert.Equal(10u, loops);
+    }
+}
