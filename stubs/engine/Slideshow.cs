@@ -29,6 +29,7 @@ internal sealed class SlideshowEngineState
     public Timer Timer;
     public bool Playing;
     public bool Suspended;
+    public bool Mute;
     public DateTime PictureStart;
     public long Remaining;
 }
@@ -385,5 +386,15 @@ internal unsafe partial class Module1
         SlideshowModelState model = SlideshowModel((void*)engine.Model);
         return engine.Playing && model != null && model.RunTimeTransition != nikonslideshow.eTransitionStyle.kTransitionStandard
             && DateTime.UtcNow - engine.PictureStart < SlideshowTransitionTime;
+    }
+
+    internal static void SetSlideshowMute(CNorbelioSlideshowEngine* e, bool bMute)
+    {
+        SlideshowEngine(e).Mute = bMute;
+    }
+
+    internal static bool IsSlideshowMute(CNorbelioSlideshowEngine* e)
+    {
+        return SlideshowEngine(e).Mute;
     }
 }

@@ -84,7 +84,7 @@ namespace DalnoLor.View
     /// <summary>
     /// 設定ダイアログを起動する
     /// </summary>
-    private void DoSetting()
+    private unsafe void DoSetting()
     {
       // プレビュー中なら止める
       viewModel?.Stop();
@@ -100,7 +100,7 @@ namespace DalnoLor.View
 
       // 前回に最後に起動していた場所を取得する
       int posX, posY;
-      if (viewModel.GetSettingWindowPos(out posX, out posY))
+      if (viewModel.GetSettingWindowPos(&posX, &posY))
       {
         // そのポジションにダイアログの中心が来るように場所を設定する
         double left = posX - (dlg.Width / 2);

@@ -1,0 +1,128 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using moviecreatormodel;
+using Xunit;
+
+public class SlideshowTests : IDisposable
+{
+    private readonly ModelFolder m_folder = new ModelFolder();
+    private readonly List<string> m_events = new List<string>();
+    private readonly ManualResetEventSlim m_completed = new ManualResetEventSlim();
+
+    public SlideshowTests()
+    {
+        Environment.SetEnvironmentVariable("MOVIEEDITOR_DATA", m_folder.Folder);
+    }
+
+    public void Dispose()
+    {
+        Environment.SetEnvironmentVariable("MOVIEEDITOR_DATA", null);
+        m_folder.Dispose();
+    }
+
+    private bool OnEngineEvent(int notifyCommand, int value)
+    {
+        lock (m_events)
+        {
+            if (notifyCommand != (int)eEngineEvent.ePaintingUpdated)
+                m_events.Add((eEngineEvent)notifyCommand + " " + value);
+        }
+        if (notifyCommand == (int)eEngineEvent.ePlayPictureComplete)
+            m_completed.Set();
+        return true;
+    }
+
+    private CNorbelioSlideshowWindowViewModel Show(CQuaroNex model)
+    {
+        var viewModel = new CNorbelioSlideshowWindowViewModel();
+        Assert.True(viewModel.Initialize(model, OnEngineEvent, IntPtr.Zero));
+        return viewModel;
+    }
+
+    [Fact]
+    public void ThreePicturesPlayInOrderAndLoop()
+    {
+        var model = new CQuaroNex(m_folder.Config("mode=slideshow", "image=" + m_folder.File("a.jpg"), "movie=" + m_folder.File("m.mp4"),
+            "image=" + m_folder.File("b.jpg"), "image=" + m_folder.File("c.jpg")));
+        var viewModel = Show(model);
+        viewModel.SetDuration(3);
+        viewModel.SetContinutiy(true);
+        Assert.True(viewModel.MakeTimeline());
+        Assert.Equal(3, viewModel.GetSourceCount());
+        Assert.True(viewModel.IsShowIncludeMovieWarning());
+        Assert.True(viewModel.PreparePreview(new IntPtr(1)));
+        Assert.True(viewModel.Start(true));
+        Assert.False(viewModel.CanPrev());
+        Assert.True(viewModel.Next());
+        Assert.True(viewModel.Prev());
+        Assert.True(viewModel.MoveToNextTimeline(true));
+        Assert.True(viewModel.MoveToNextTimeline(true));
+        Assert.Equal("3", viewModel.GetCurrentPosition().ToString());
+        Assert.True(viewModel.IsLastTimeline());
+        Assert.False(viewModel.CanNext());
+        Assert.False(viewModel.Next());
+        Assert.True(m_completed.Wait(TimeSpan.FromSeconds(10)));
+        Assert.True(viewModel.IsContinutiy() && !viewModel.IsElapsedMaxTime());
+        Assert.True(viewModel.MoveToTimeline(0, true));
+        viewModel.Stop();
+        lock (m_events)
+        {
+            Assert.Equal(new[]
+            {
+                "ePlayPictureStart 0", "ePlayPictureStart 1", "ePlayPictureStart 0", "ePlayPictureStart 1",
+                "ePlayPictureStart 2", "ePlayPictureComplete 2", "ePlayPictureStart 0",
+            }, m_events);
+        }
+        viewModel.Dispose();
+    }
+
+    [Fact]
+    public void SuspendHoldsThePictureAndVolumeToggles()
+    {
+        var viewModel = Show(new CQuaroNex(m_folder.Config("image=" + m_folder.File("a.jpg"))));
+        viewModel.SetDuration(3);
+        Assert.True(viewModel.MakeTimeline());
+        Assert.True(viewModel.Start(true));
+        Assert.True(viewModel.Suspend());
+        Assert.False(viewModel.Suspend());
+        Assert.False(m_completed.Wait(TimeSpan.FromSeconds(3.5)));
+        Assert.True(viewModel.Resume());
+        Assert.True(m_completed.Wait(TimeSpan.FromSeconds(10)));
+        Assert.False(viewModel.IsMute());
+        Assert.True(viewModel.VolumeChange());
+        Assert.True(viewModel.IsMute());
+        viewModel.FreeEngine();
+        Assert.False(viewModel.Start(true));
+        viewModel.Dispose();
+    }
+
+    [Fact]
+    public unsafe void SettingsSavedByOneInstanceAreReadByTheNext()
+    {
+        var model = new CQuaroNex(m_folder.Config("image=" + m_folder.File("a.jpg")));
+        var first = Show(model);
+        first.SetStyle(eTransitionStyle.eWIPE);
+        first.SetDuration(10);
+        first.SetPlayBGM(true);
+        first.SetBGMPath(System.IO.Path.Combine(m_folder.Folder, "music", "song.m4a"));
+        first.SetPlayMovie(true);
+        first.SetSettingWindowPos(120, 80);
+        Assert.True(first.SaveConfig());
+        Assert.True(first.SaveSettingPos());
+        first.Dispose();
+
+        var next = Show(model);
+        Assert.Equal(eTransitionStyle.kWipe, next.GetStyle());
+        Assert.Equal(10, next.GetDuration());
+        Assert.Equal(eTimeSetting.kSlow, next.GetTimeSetting());
+        Assert.True(next.IsPlayBGM() && next.IsPlayMovie() && !next.IsContinutiy());
+        Assert.Equal(System.IO.Path.Combine(m_folder.Folder, "music"), next.GetBGMFolder());
+        int x, y;
+        Assert.True(next.GetSettingWindowPos(&x, &y));
+        Assert.Equal(120, x);
+        Assert.Equal(80, y);
+        Assert.False(next.GetStartWindowPos(&x, &y));
+        next.Dispose();
+    }
+}
