@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using moviecreatormodel;
 
 /// <summary>
@@ -20,6 +21,30 @@ public sealed class ModelFolder : IDisposable
         string path = Path.Combine(Folder, name);
         System.IO.File.WriteAllBytes(path, new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 });
         return path;
+    }
+
+    /// <summary>An MP4 holding only the boxes that give its length, frame size and frame rate.</summary>
+    public string Movie(string name, int seconds, int width, int height, int fps)
+    {
+        Func<string, byte[][], byte[]> box = (type, parts) =>
+        {
+            var body = parts.SelectMany(p => p).ToArray();
+            return BigEndian(8 + body.Length).Concat(System.Text.Encoding.ASCII.GetBytes(type)).Concat(body).ToArray();
+        };
+        byte[] mvhd = box("mvhd", new[] { new byte[12], BigEndian(1000), BigEndian(seconds * 1000), new byte[80] });
+        byte[] tkhd = box("tkhd", new[] { new byte[76], BigEndian(width << 16), BigEndian(height << 16) });
+        byte[] mdhd = box("mdhd", new[] { new byte[12], BigEndian(fps * 100), BigEndian(seconds * fps * 100), new byte[4] });
+        byte[] hdlr = box("hdlr", new[] { new byte[8], System.Text.Encoding.ASCII.GetBytes("vide"), new byte[13] });
+        byte[] stts = box("stts", new[] { new byte[4], BigEndian(1), BigEndian(seconds * fps), BigEndian(100) });
+        byte[] trak = box("trak", new[] { tkhd, box("mdia", new[] { mdhd, hdlr, box("minf", new[] { box("stbl", new[] { stts }) }) }) });
+        string path = Path.Combine(Folder, name);
+        System.IO.File.WriteAllBytes(path, box("ftyp", new[] { System.Text.Encoding.ASCII.GetBytes("isom") }).Concat(box("moov", new[] { mvhd, trak })).ToArray());
+        return path;
+    }
+
+    private static byte[] BigEndian(int value)
+    {
+        return new[] { (byte)(value >> 24), (byte)(value >> 16), (byte)(value >> 8), (byte)value };
     }
 
     public string Config(params string[] lines)

@@ -1,8 +1,14 @@
 // Stand-in for the native engine's media reader. Frames are not decoded: a movie's length,
 // frame size and frame rate are read from its MP4/MOV boxes (mvhd, tkhd, mdhd, hdlr, stts);
-// a file without them is not a supported movie.
+// a file without them is not a supported movie. Image thumbnails are scaled with System.Drawing;
+// a movie's thumbnail frames are blank. Thumbnail buffers are 32-bit BGRA and live until
+// FreeThumbnailBuffers.
 using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Text;
 
 internal sealed class MovieInfo
@@ -49,7 +55,6 @@ internal unsafe partial class Module1
     private static bool ReadBoxes(BinaryReader reader, long end, MovieInfo info, bool bVideoTrack)
     {
         bool found = false;
-        uint mediaTimescale = 0;
         while (reader.BaseStream.Position + 8 <= end)
         {
             long start = reader.BaseStream.Position;
@@ -96,8 +101,7 @@ internal unsafe partial class Module1
             {
                 int version = reader.ReadByte();
                 reader.ReadBytes(3 + (version == 1 ? 16 : 8));
-                mediaTimescale = ReadUInt32BE(reader);
-                s_lastMediaTimescale = mediaTimescale;
+                s_lastMediaTimescale = ReadUInt32BE(reader);
                 break;
             }
             case "stts":
@@ -131,5 +135,77 @@ internal unsafe partial class Module1
         string text = Encoding.ASCII.GetString(body);
         int hdlr = text.IndexOf("hdlr", StringComparison.Ordinal);
         return hdlr >= 0 && hdlr + 16 <= text.Length && text.Substring(hdlr + 12, 4) == "vide";
+    }
+
+    internal const int ThumbnailWidth = 160;
+    internal const int ThumbnailHeight = 90;
+    private static readonly List<IntPtr> s_thumbnailBuffers = new List<IntPtr>();
+
+    private static byte* AllocThumbnailBuffer(int size)
+    {
+        IntPtr buffer = Marshal.AllocHGlobal(size);
+        lock (s_thumbnailBuffers)
+            s_thumbnailBuffers.Add(buffer);
+        return (byte*)buffer;
+    }
+
+    /// <summary>A blank (black) frame of the given size.</summary>
+    internal static byte* MakeBlankFrame(int width, int height)
+    {
+        byte* buffer = AllocThumbnailBuffer(width * height * 4);
+        for (int i = 0; i < width * height * 4; i++)
+            buffer[i] = (byte)((i % 4 == 3) ? 0xFF : 0);
+        return buffer;
+    }
+
+    /// <summary>The image scaled to fit the thumbnail size; null when it can't be read.</summary>
+    internal static byte* MakeImageThumbnail(string strPath, int* width, int* height, int* stride)
+    {
+        try
+        {
+            using (Image image = Image.FromFile(strPath))
+            {
+                double scale = Math.Min((double)ThumbnailWidth / image.Width, (double)ThumbnailHeight / image.Height);
+                int w = Math.Max(1, (int)(image.Width * scale));
+                int h = Math.Max(1, (int)(image.Height * scale));
+                using (Bitmap bitmap = new Bitmap(w, h, PixelFormat.Format32bppArgb))
+                {
+                    using (Graphics g = Graphics.FromImage(bitmap))
+                        g.DrawImage(image, 0, 0, w, h);
+                    BitmapData data = bitmap.LockBits(new Rectangle(0, 0, w, h), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
+                    byte* buffer = AllocThumbnailBuffer(data.Stride * h);
+                    Buffer.MemoryCopy((void*)data.Scan0, buffer, data.Stride * h, data.Stride * h);
+                    *width = w;
+                    *height = h;
+                    *stride = data.Stride;
+                    bitmap.UnlockBits(data);
+                    return buffer;
+                }
+            }
+        }
+        catch (Exception e) when (e is OutOfMemoryException || e is IOException || e is ArgumentException || e is ExternalException)
+        {
+            return null;
+        }
+    }
+
+    internal static void FreeThumbnailBuffers()
+    {
+        lock (s_thumbnailBuffers)
+        {
+            foreach (IntPtr buffer in s_thumbnailBuffers)
+                Marshal.FreeHGlobal(buffer);
+            s_thumbnailBuffers.Clear();
+        }
+    }
+
+    /// <summary>Develops a RAW image into a JPEG file: the stand-in writes a blank picture of the thumbnail size.</summary>
+    internal static bool DevelopRawImage(string strRawPath, string strJpegPath)
+    {
+        if (!File.Exists(strRawPath))
+            return false;
+        using (Bitmap bitmap = new Bitmap(ThumbnailWidth, ThumbnailHeight))
+            bitmap.Save(strJpegPath, ImageFormat.Jpeg);
+        return true;
     }
 }

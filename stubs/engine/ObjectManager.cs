@@ -23,6 +23,7 @@ internal sealed class StoryBoardObjectState
     public int Height;
     public uint Color;
     public TextObjectState Text;
+    public float[] KenBurns;
     public eNorbelioTransition TransitionType;
     public long TransitionDuration;
     public bool TransitionEnabled;
@@ -31,6 +32,7 @@ internal sealed class StoryBoardObjectState
     {
         StoryBoardObjectState copy = (StoryBoardObjectState)MemberwiseClone();
         copy.Text = Text?.Clone();
+        copy.KenBurns = (float[])KenBurns?.Clone();
         return copy;
     }
 }
@@ -60,6 +62,7 @@ internal sealed class ObjectManagerState
 {
     public readonly List<IntPtr> StoryBoard = new List<IntPtr>();
     public readonly List<IntPtr> SubObjects = new List<IntPtr>();
+    public readonly List<string> Bgm = new List<string>();
     public bool TimelapseMode;
     public uint TimelapseImageDuration = 1000000;
     public long ImageDuration = 50000000;
@@ -117,6 +120,27 @@ internal unsafe partial class Module1
         ObjectManagerState state = Manager(pMgr);
         state.StoryBoard.Add((IntPtr)pObj);
         state.Changed = true;
+    }
+
+    internal static void InsertStoryBoardObject(CNorbelioObjectManager* pMgr, int index, CNorbelioStoryBoardObject* pObj)
+    {
+        ObjectManagerState state = Manager(pMgr);
+        state.StoryBoard.Insert(Math.Min(Math.Max(index, 0), state.StoryBoard.Count), (IntPtr)pObj);
+        state.Changed = true;
+    }
+
+    /// <summary>Puts the first count objects in the given order.</summary>
+    internal static void ReplaceStoryBoardObjects(CNorbelioObjectManager* pMgr, List<IntPtr> objects, int count)
+    {
+        ObjectManagerState state = Manager(pMgr);
+        for (int i = 0; i < count; i++)
+            state.StoryBoard[i] = objects[i];
+        state.Changed = true;
+    }
+
+    internal static List<string> GetBgmList(CNorbelioObjectManager* pMgr)
+    {
+        return Manager(pMgr).Bgm;
     }
 
     internal static int GetStoryBoardObjectCount(CNorbelioObjectManager* pMgr)

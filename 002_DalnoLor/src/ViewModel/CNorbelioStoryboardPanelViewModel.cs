@@ -214,10 +214,10 @@ namespace DalnoLor.ViewModel
         }
 
         public string DispDurationText { get; private set; }
-        public void SetDispDuration()
+        public unsafe void SetDispDuration()
         {
             Int64 posIn = 0, posOut = 0;
-            Model.GetObjectInOutPos(PanelGuid, out posIn, out posOut);
+            Model.GetObjectInOutPos(PanelGuid, &posIn, &posOut);
             Int64 duration = posOut - posIn;
             DispDurationText = CNorbelioMiscUtil.PosValueToText(duration, false);
             RaisePropertyChanged(() => DispDurationText);
