@@ -1,7 +1,7 @@
 // Stand-in for the native engine's storyboard object manager and timeline object.
 // The storyboard is a list of storyboard objects (image, movie, colour box with an optional text),
 // each a block from NewObject carrying its state. Durations are in 100 ns units. Clips follow one
-// another on the timeline; transitions are recorded on the objects (no rendering).
+// another on the timeline (Player.cs plays it); transitions are recorded on the objects.
 using System;
 using System.Collections.Generic;
 using nikonmedia;
@@ -69,13 +69,6 @@ internal sealed class ObjectManagerState
     public int RepeatCount = 1;
     public long BgmTotalDuration;
     public bool Changed;
-}
-
-internal sealed class TimelineState
-{
-    public readonly List<long> ClipEnds = new List<long>();
-    public long Duration;
-    public long Position;
 }
 
 internal unsafe partial class Module1
@@ -310,6 +303,11 @@ internal unsafe partial class Module1
         }
     }
 
+    internal static long GetClipLength(CNorbelioObjectManager* pMgr, CNorbelioStoryBoardObject* pObj)
+    {
+        return ClipLength(Manager(pMgr), StoryBoardObject(pObj));
+    }
+
     internal static void SetTransitionType(CNorbelioStoryBoardObject* pObj, eNorbelioTransition type)
     {
         StoryBoardObject(pObj).TransitionType = type;
@@ -325,11 +323,6 @@ internal unsafe partial class Module1
         StoryBoardObject(pObj).TransitionEnabled = bEnabled;
     }
 
-    internal static CNorbelioTimelineObject* CreateTimelineObject()
-    {
-        return (CNorbelioTimelineObject*)NewObject(new TimelineState());
-    }
-
     /// <summary>Lays the storyboard on the timeline; returns its length.</summary>
     internal static long UpdateTimeline(CNorbelioTimelineObject* pTimeline, CNorbelioObjectManager* pMgr)
     {
@@ -342,30 +335,13 @@ internal unsafe partial class Module1
             end += ClipLength(state, StoryBoardObject((CNorbelioStoryBoardObject*)p));
             timeline.ClipEnds.Add(end);
         }
-        timeline.Duration = end;
-        timeline.Position = Math.Min(timeline.Position, end);
+        SetPlayerSource(timeline, end, 30.0);
         return end;
     }
 
     internal static List<long> GetTimelineClipEnds(CNorbelioTimelineObject* pTimeline)
     {
         return StateOf<TimelineState>(pTimeline).ClipEnds;
-    }
-
-    internal static long GetDuration(CNorbelioElementObject* pElement)
-    {
-        return StateOf<TimelineState>(pElement).Duration;
-    }
-
-    internal static long GetPosition(CNorbelioElementObject* pElement)
-    {
-        return StateOf<TimelineState>(pElement).Position;
-    }
-
-    internal static void SetPosition(CNorbelioElementObject* pElement, long nPos)
-    {
-        TimelineState timeline = StateOf<TimelineState>(pElement);
-        timeline.Position = Math.Max(0, Math.Min(nPos, timeline.Duration));
     }
 
     internal static CNorbelioTextObject* CreateTextObject(TextObjectState state)

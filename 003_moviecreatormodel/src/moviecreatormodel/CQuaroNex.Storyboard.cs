@@ -124,7 +124,7 @@ namespace moviecreatormodel
             else
             {
                 *(nInPos) = 0;
-                *(nOutPos) = obj.Duration;
+                *(nOutPos) = Module1.GetClipLength(this.m_pobjMgr, pObj);
             }
         }
 
@@ -233,21 +233,6 @@ namespace moviecreatormodel
                     this.SetTransitionEnabled(pObj, objType);
                 }
             }
-        }
-
-        public unsafe long GetDuration(eTargetObject target)
-        {
-            return Module1.GetDuration(this.GetTargetElement(target));
-        }
-
-        public unsafe long GetSeek(eTargetObject target)
-        {
-            return Module1.GetPosition(this.GetTargetElement(target));
-        }
-
-        public unsafe void SetSeek(eTargetObject target, long nPos)
-        {
-            Module1.SetPosition(this.GetTargetElement(target), nPos);
         }
 
         /// <summary>

@@ -142,7 +142,7 @@ namespace moviecreatormodel
 
     public enum MediaEventType
     {
-        MEDIA_EVENT_PLAY_FINISHED = 1,
+        MEDIA_EVENT_PLAY_FINISHED = 0x2001,
         MEDIA_EVENT_STOPPED,
         MEDIA_EVENT_PAUSED,
     }
