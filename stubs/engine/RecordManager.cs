@@ -58,6 +58,11 @@ internal unsafe partial class Module1
             .ToList();
     }
 
+    internal static string GetRecordFolder(CNorbelioRecordManager* h)
+    {
+        return StateOf<RecordManagerState>(h).Folder;
+    }
+
     internal static int GetRecordCount(CNorbelioRecordManager* h)
     {
         return RecordFiles(h).Count;

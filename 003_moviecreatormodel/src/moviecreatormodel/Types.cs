@@ -194,3 +194,23 @@ namespace moviecreatormodel
         public byte*[] buffers;
     }
 }
+
+namespace moviecreatormodel
+{
+    /// <summary>
+    /// One saved editing session as the restore dialog shows it.
+    /// </summary>
+    public class CRestoreData
+    {
+        public bool lockData;
+        public string creationDate;
+        public long playTime;
+        public string outputPath;
+        public string savedThumbnailFilePath;
+        public System.IntPtr thumbnail;
+        public System.Drawing.Color colorThumb;
+        public int thumbSize;
+        public int thumbWidth;
+        public int thumbHeight;
+    }
+}

@@ -1,0 +1,117 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using moviecreatormodel;
+using Xunit;
+
+public class HistoryTests : IDisposable
+{
+    private const long Second = 10000000;
+    private readonly ModelFolder m_folder = new ModelFolder();
+
+    public void Dispose()
+    {
+        m_folder.Dispose();
+    }
+
+    private string History
+    {
+        get { return Path.Combine(m_folder.Folder, "history"); }
+    }
+
+    [Fact]
+    public unsafe void SessionsAreSavedListedLockedRestoredAndDeleted()
+    {
+        string a = m_folder.File("a.jpg"), b = m_folder.File("b.jpg"), movie = m_folder.Movie("m.mp4", 20, 1280, 720, 30);
+        string song = m_folder.File("song.wav");
+        CQuaroNex model = m_folder.SetupModel("image=" + a, "movie=" + movie);
+        Assert.True(model.InitHistory(History));
+        var bgm = new List<CAudioItemData> { new CAudioItemData { path = song, bOn = true, bSample = false } };
+        model.TryToCreateInitialRecord("1.0", bgm, 0);
+        Assert.False(model.IsModified("1.0", bgm, 0));
+
+        Guid gm = model.GetStoryBoardGuidList()[1];
+        model.SetMovieTrimInOut(gm, 2 * Second, 6 * Second);
+        model.TransitionChange(eTransitionStyle.kWipe);
+        model.TimeSettingChange(eTimeSetting.kSlow, null);
+        Assert.True(model.InsertColorBoxObjectWithText(Guid.NewGuid(), 0, Color.Blue, new CTextInfo { strText = "Hello" }, eTextClipKind.kMessageClip));
+        Assert.True(model.IsModified("1.0", bgm, 19 * Second));
+        string thumbnail = "";
+        Assert.True(model.SaveLastModel(ref thumbnail));
+        Assert.NotEqual("", thumbnail);
+        File.WriteAllBytes(thumbnail, new byte[] { 1 });
+        Assert.False(model.IsModified("1.0", bgm, 19 * Second));
+
+        model.SetOutputFilePath(Path.Combine(m_folder.Folder, "out.mp4"));
+        string second = "";
+        Assert.True(model.SaveModel("1.0", new List<CAudioItemData>(), 25 * Second, ref second));
+        Assert.Equal(2, model.GetRestoreInfoCount());
+
+        CRestoreData newest = model.GetRestoreData(0), older = model.GetRestoreData(1);
+        Assert.Equal(Path.Combine(m_folder.Folder, "out.mp4"), newest.outputPath);
+        Assert.Equal(25 * Second, newest.playTime);
+        Assert.Equal("", older.outputPath);
+        Assert.Equal(19 * Second, older.playTime);
+        Assert.Equal(thumbnail, older.savedThumbnailFilePath);
+        Assert.Equal("", newest.savedThumbnailFilePath);
+        Assert.Equal(Color.Blue.ToArgb(), older.colorThumb.ToArgb());
+        Assert.Null(model.GetRestoreData(2));
+
+        Assert.True(model.CanLockData(0));
+        Assert.True(model.ChangeLockData(0, true));
+        Assert.True(model.GetRestoreData(0).lockData);
+        Assert.False(model.DeleteRestoreInfo(0));
+
+        File.Delete(a);
+        var restored = new CQuaroNex(null);
+        Assert.True(restored.InitHistory(History));
+        var loadedBgm = new List<CAudioItemData>();
+        var errFiles = new List<string>();
+        string unused = "";
+        Assert.True(restored.LoadAndSaveModel(1, loadedBgm, errFiles, null, null, 0, ref unused));
+        Assert.Equal(new[] { a }, errFiles);
+        List<Guid> guids = restored.GetStoryBoardGuidList();
+        Assert.Equal(2, guids.Count);
+        Assert.Equal("Hello", restored.GetInitialStringByGuid(guids[0]));
+        Assert.Equal(movie, restored.GetMediaPathByGuid(guids[1]));
+        long inPos, outPos;
+        restored.GetObjectInOutPos(guids[1], &inPos, &outPos);
+        Assert.Equal(new[] { 2 * Second, 6 * Second }, new[] { inPos, outPos });
+        Assert.Equal(eTransitionStyle.kWipe, restored.GetTransitonStyle());
+        Assert.Equal(eTimeSetting.kSlow, restored.GetTimeSetting());
+        Assert.Single(loadedBgm);
+        Assert.Equal(song, loadedBgm[0].path);
+        Assert.True(loadedBgm[0].bOn);
+
+        Assert.True(restored.DeleteRestoreInfo(1));
+        Assert.Equal(1, restored.GetRestoreInfoCount());
+        Assert.False(File.Exists(thumbnail));
+        Assert.True(restored.GetRestoreData(0).lockData);
+    }
+
+    [Fact]
+    public void OldestUnlockedSessionGivesWayAtTheLimit()
+    {
+        CQuaroNex model = m_folder.SetupModel("image=" + m_folder.File("a.jpg"));
+        Assert.True(model.InitHistory(History));
+        string thumbnail = "";
+        Assert.True(model.SaveModel("1.0", null, 1, ref thumbnail));
+        Assert.True(model.ChangeLockData(0, true));
+        for (int i = 2; i <= 10; i++)
+            Assert.True(model.SaveModel("1.0", null, i, ref thumbnail));
+        Assert.Equal(10, model.GetRestoreInfoCount());
+        Assert.True(model.SaveModel("1.0", null, 11, ref thumbnail));
+        Assert.Equal(10, model.GetRestoreInfoCount());
+        Assert.Equal(11, model.GetRestoreData(0).playTime);
+        Assert.Equal(3, model.GetRestoreData(8).playTime);
+        Assert.Equal(1, model.GetRestoreData(9).playTime);
+        Assert.True(model.GetRestoreData(9).lockData);
+
+        // One session always stays unlocked for the next save.
+        for (int i = 0; i < 8; i++)
+            Assert.True(model.ChangeLockData(i, true));
+        Assert.False(model.CanLockData(8));
+        Assert.True(model.CanLockData(0));
+    }
+}
