@@ -131,6 +131,19 @@ internal unsafe partial class Module1
         state.Changed = true;
     }
 
+    /// <summary>The timing and the music of one storyboard given to another.</summary>
+    internal static void CopyManagerSettings(CNorbelioObjectManager* pFrom, CNorbelioObjectManager* pTo)
+    {
+        ObjectManagerState from = Manager(pFrom), to = Manager(pTo);
+        to.TimelapseMode = from.TimelapseMode;
+        to.TimelapseImageDuration = from.TimelapseImageDuration;
+        to.ImageDuration = from.ImageDuration;
+        to.RepeatCount = from.RepeatCount;
+        to.BgmTotalDuration = from.BgmTotalDuration;
+        to.Bgm.Clear();
+        to.Bgm.AddRange(from.Bgm);
+    }
+
     internal static List<string> GetBgmList(CNorbelioObjectManager* pMgr)
     {
         return Manager(pMgr).Bgm;

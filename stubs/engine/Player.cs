@@ -2,7 +2,8 @@
 // Nothing is rendered: the position advances by the clock while playing. Events go to the
 // notify window as the engine's message 0x8001 (wParam the event code, lParam the error code)
 // when that window handle is not zero: EC_DEALING_WITH_SEEK when play starts, MEDIA_EVENT_PAUSED
-// and MEDIA_EVENT_STOPPED, and at the end EC_COMPLETE and MEDIA_EVENT_PLAY_FINISHED.
+// and MEDIA_EVENT_STOPPED, and at the end EC_COMPLETE and MEDIA_EVENT_PLAY_FINISHED. A job (an
+// export) runs the player faster than the clock and does its work at the end; Stop cancels it.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -22,6 +23,9 @@ internal sealed class TimelineState
     public long PlayStartPosition;
     public IntPtr NotifyWindow;
     public Timer EndTimer;
+    public double Rate = 1.0;
+    /// <summary>Runs when play reaches the end (the encoder writes its output there); returns the error code to post.</summary>
+    public Func<uint> OnFinished;
 }
 
 internal unsafe partial class Module1
@@ -41,10 +45,24 @@ internal unsafe partial class Module1
         return StateOf<TimelineState>(pElement);
     }
 
-    private static void PostEngineEvent(TimelineState player, int eventCode)
+    private static void PostEngineEvent(TimelineState player, int eventCode, uint errorCode = 0)
     {
         if (player.NotifyWindow != IntPtr.Zero)
-            PostMessage(player.NotifyWindow, WM_ENGINE_EVENT, (IntPtr)eventCode, IntPtr.Zero);
+            PostMessage(player.NotifyWindow, WM_ENGINE_EVENT, (IntPtr)eventCode, (IntPtr)(int)errorCode);
+    }
+
+    /// <summary>Runs the player to the end at the given rate, then calls onFinished (a job such as an encode).</summary>
+    internal static void RunPlayerJob(CNorbelioElementObject* pElement, IntPtr hNotify, double rate, Func<uint> onFinished)
+    {
+        TimelineState player = Player(pElement);
+        lock (player.Lock)
+        {
+            HaltPlayer(player);
+            player.Position = 0;
+            player.Rate = rate;
+            player.OnFinished = onFinished;
+        }
+        Play(pElement, hNotify);
     }
 
     /// <summary>Gives the player a new source length and frame rate; it stops there.</summary>
@@ -70,7 +88,7 @@ internal unsafe partial class Module1
     {
         if (!player.Playing)
             return player.Position;
-        long elapsed = (DateTime.UtcNow - player.PlayStartedAt).Ticks;
+        long elapsed = (long)((DateTime.UtcNow - player.PlayStartedAt).Ticks * player.Rate);
         return Math.Min(player.Duration, player.PlayStartPosition + elapsed);
     }
 
@@ -125,18 +143,23 @@ internal unsafe partial class Module1
             player.Playing = true;
             player.PlayStartedAt = DateTime.UtcNow;
             player.PlayStartPosition = player.Position;
-            long remaining = (player.Duration - player.Position) / TimeSpan.TicksPerMillisecond;
+            long remaining = (long)((player.Duration - player.Position) / TimeSpan.TicksPerMillisecond / player.Rate);
             player.EndTimer = new Timer(state =>
             {
                 TimelineState target = (TimelineState)state;
+                Func<uint> onFinished;
                 lock (target.Lock)
                 {
                     if (!target.Playing)
                         return;
                     HaltPlayer(target);
                     target.Position = target.Duration;
+                    onFinished = target.OnFinished;
+                    target.OnFinished = null;
+                    target.Rate = 1.0;
                 }
-                PostEngineEvent(target, (int)eEventCode.EC_COMPLETE);
+                uint error = (onFinished == null) ? 0 : onFinished();
+                PostEngineEvent(target, (int)eEventCode.EC_COMPLETE, error);
                 PostEngineEvent(target, (int)MediaEventType.MEDIA_EVENT_PLAY_FINISHED);
             }, player, remaining, Timeout.Infinite);
         }
@@ -159,6 +182,8 @@ internal unsafe partial class Module1
         {
             HaltPlayer(player);
             player.Position = 0;
+            player.OnFinished = null;
+            player.Rate = 1.0;
         }
         PostEngineEvent(player, (int)MediaEventType.MEDIA_EVENT_STOPPED);
     }
@@ -173,5 +198,11 @@ internal unsafe partial class Module1
             long frame = (long)Math.Round(TimeSpan.TicksPerSecond / player.FrameRate);
             player.Position = Math.Max(0, Math.Min(player.Duration, player.Position + step * frame));
         }
+    }
+
+    /// <summary>Tells the notify window that the media opened without error.</summary>
+    internal static void PostMediaInitDone(CNorbelioElementObject* pElement)
+    {
+        PostEngineEvent(Player(pElement), (int)eEventCode.EC_MEDIA_INIT_DONE, (uint)eMediaInterfaceErrorCode.S_OK);
     }
 }

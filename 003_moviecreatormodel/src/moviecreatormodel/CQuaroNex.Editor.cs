@@ -201,6 +201,7 @@ namespace moviecreatormodel
                 return;
             }
             this.ResetObjManager(this.m_pobjMgrForExport);
+            Module1.CopyManagerSettings(this.m_pobjMgr, this.m_pobjMgrForExport);
             int count = Module1.GetStoryBoardObjectCount(this.m_pobjMgr);
             for (int i = 0; i < count; i++)
             {
