@@ -1023,10 +1023,9 @@ namespace DalnoLor.ViewModel
 
             // 表-1.リダイレクトURL、表-2.リダイレクトURL引数を使用して、URLを作成する。
             string strTinyUrl = null;
-            // RedirectUrlTable.Length counts every cell of the 12x2 array (24), so the index can
-            // pass row 11 and index the first dimension out of range; a match breaks out before
-            // that, but an install language not in the table reaches index 12 and throws.
-            for (int index = 0; index < RedirectUrlTable.Length; index++ )
+            // The loop runs over the rows of the 12x2 table; an install language not in the table
+            // leaves strTinyUrl null.
+            for (int index = 0; index < RedirectUrlTable.GetLength(0); index++ )
             {
                 // installLanguage is never null here: GetInstallLanguage falls back to "EN" when
                 // the key or the value is absent, so Equals is always called on a real string. The
