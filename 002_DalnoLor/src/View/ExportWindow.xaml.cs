@@ -708,6 +708,7 @@ namespace DalnoLor.View
                 if(!this.ParentMainWindow.CheckAudioValidation())
                 {
                     this.CloseWindow(false);
+                    return;
                 }
             }
 

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using DalnoLor.CustomControl;
 using DalnoLor.ViewModel;
-using DalnoLor.Service;
 
 namespace DalnoLor.View
 {

@@ -5,7 +5,6 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using DalnoLor.CustomControl;
 using DalnoLor.ViewModel;
-using DalnoLor.Service;
 
 namespace DalnoLor.View
 {

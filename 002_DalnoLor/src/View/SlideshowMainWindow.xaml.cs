@@ -177,6 +177,7 @@ namespace DalnoLor.View
       {
         CNorbelioMiscUtil.ShowMsgBox("IDS_ERROR_MESSAGE_EXPORT_SETTING_ERROR", "IDS_APPLICATION_NAME", MessageBoxButton.OK, MessageBoxImage.Error);
         PostMessage(this, (int)eSlideshowCommand.eExit);
+        return;
       }
 
       // スライドショープレビューウインドウを作って表示する
@@ -546,6 +547,61 @@ namespace DalnoLor.View
     {
       this.Dispatcher.BeginInvoke(new SlideshowEventDelegate(OnSlideshowEvent), new object[] { sender, eventCode });
     }
+
+    /// <summary>
+    /// 操作パネルからの要求
+    /// </summary>
+    public enum eMessage
+    {
+      eSetting,
+      eCreateMovie,
+      ePrev,
+      eNext,
+      ePlay,
+      ePause,
+      eMute,
+      eExit,
+      eHasFocus,
+    }
+
+    /// <summary>
+    /// Posts the control bar's request as the slideshow command it stands for.
+    /// </summary>
+    public void PostMessage(object sender, eMessage message)
+    {
+      eSlideshowCommand command;
+      switch (message)
+      {
+        case eMessage.eSetting:
+          command = eSlideshowCommand.eSetting;
+          break;
+        case eMessage.eCreateMovie:
+          command = eSlideshowCommand.eCreateMovie;
+          break;
+        case eMessage.ePrev:
+          command = eSlideshowCommand.ePlayPrev;
+          break;
+        case eMessage.eNext:
+          command = eSlideshowCommand.ePlayNext;
+          break;
+        case eMessage.ePlay:
+          command = eSlideshowCommand.ePlayResumt;
+          break;
+        case eMessage.ePause:
+          command = eSlideshowCommand.ePlaySuspend;
+          break;
+        case eMessage.eMute:
+          command = eSlideshowCommand.eVolumeChange;
+          break;
+        case eMessage.eHasFocus:
+          command = eSlideshowCommand.eTimerReset;
+          break;
+        default:
+          command = eSlideshowCommand.eExit;
+          break;
+      }
+      PostMessage(sender, (int)command);
+    }
     #endregion // スライドショーウインドウからのイベントを別スレッドから受け取るための関数
 
     #region 専用の定義
@@ -559,6 +615,7 @@ namespace DalnoLor.View
       System.Drawing.Rectangle rectWork = new System.Drawing.Rectangle();
       // ここは、WindowsFormの値に倍率をつけた値のを使っているので、正しいX値にしてあげる。
       rectWork.X = (int)((double)slideshowRect.X * fRatio);
+      rectWork.Y = (int)((double)slideshowRect.Y * fRatio);
 
       // 上の値と別の方法でとれる値に、倍率をつけているので、倍率をつけてあげる。
       rectWork.Width = (int)((double)slideshowRect.Width * fRatio);

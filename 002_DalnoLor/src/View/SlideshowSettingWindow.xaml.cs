@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using DalnoLor.CustomControl;
 using DalnoLor.MiscUtility;
-using DalnoLor.Service;
 using System.Windows.Interop;
 
 namespace DalnoLor.View

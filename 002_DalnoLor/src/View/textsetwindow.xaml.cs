@@ -1,7 +1,5 @@
 namespace DalnoLor.View
 {
-    using ifasLogicalBase;
-    using ifasLogicalBase.PlayBackRwd;
     using DalnoLor.ViewModel;
     using System;
     using System.Runtime.InteropServices;

@@ -1,7 +1,6 @@
 using Microsoft.Win32;
 using moviecreatormodel;
 using DalnoLor.MiscUtility;
-using DalnoLor.Properties;
 using DalnoLor.View;
 using telviTo;
 using System;
@@ -1877,7 +1876,7 @@ namespace DalnoLor.ViewModel
                 SetSeek(EndPosValue);
                 CurrentPosValue = EndPosValue;
             }
-            else if (seek + this.ForceSeekEndMarginPlaying > EndPosValue)
+            else if (seek + ForceSeekEndMarginPlaying > EndPosValue)
             {
                 // 再生終端付近で GetSeek()が大きく戻ることがあったので、丸める
                 Pause();
@@ -2339,7 +2338,8 @@ namespace DalnoLor.ViewModel
         public bool CheckAudioValidation()
         {
             bool clean = true;
-            for (var i = 0; i < this.audioCollection.Count; ++i)
+            // Walks backward, since RemoveFromListWithMsg takes the item out of the collection.
+            for (var i = this.audioCollection.Count - 1; i >= 0; --i)
             {
                 DalnoLor.View.AudioItem item = this.audioCollection[i];
                 if (item.IsAudioSwitchOn && !item.IsPlayable())

@@ -1,13 +1,9 @@
 using System;
 using System.Windows;
-using Microsoft.Practices.Prism.Commands;
 using System.Windows.Controls;
 using System.Windows.Threading;
 
 using DalnoLor.MiscUtility;
-using DalnoLor.LogUtility;
-using DalnoLor.PromptPannel;
-using DalnoLor.Resources;
 
 using DalnoLor.View;
 

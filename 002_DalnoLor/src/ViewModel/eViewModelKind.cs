@@ -11,5 +11,8 @@ namespace DalnoLor.ViewModel
 		kMainViewModel = 0,
 		kTrimViewModel,
 		kTextSetViewModel,
+		ePlayer = kMainViewModel,
+		eCapture = kTrimViewModel,
+		eExternal = kTextSetViewModel,
 	}
 }

@@ -341,6 +341,14 @@ namespace moviecreatormodel
             return paths;
         }
 
+        /// <summary>
+        /// The mode the config starts the program in (movie, slideshow, convert or connect); "" without a config.
+        /// </summary>
+        public unsafe string GetStartMode()
+        {
+            return (this.m_pConfig == null) ? String.Empty : Module1.ConfigFile(this.m_pConfig).Mode;
+        }
+
         public List<string> GetFilePathsInConfig()
         {
             return this.GetConfigPaths(true, true);
