@@ -138,6 +138,7 @@ namespace DalnoLor.View
 
             ViewModel = new CNorbelioTextSetWindowViewModel(this);
             DataContext = ViewModel;
+            ViewModel.PropertyChanged += ViewModel_PropertyChanged;
             DisableTextBrush = new SolidColorBrush(
                 Color.FromArgb(0xff, 0x64, 0x64, 0x64));
             EnableTextBrush = new SolidColorBrush(
@@ -506,6 +507,25 @@ namespace DalnoLor.View
         #endregion スライダー
 
         #region テキスト本文IDに関するUIのイベント
+
+        /// <summary>
+        /// The typed text goes to the view model, the input guide does not.
+        /// </summary>
+        private void txtSetArea_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            if (ViewModel.IsTempInputGuideShow == false)
+            {
+                ViewModel.CurrentText = txtSetArea.Text;
+            }
+        }
+
+        private void ViewModel_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == "CurrentText" && ViewModel.IsTempInputGuideShow == false && txtSetArea.Text != ViewModel.CurrentText)
+            {
+                txtSetArea.Text = ViewModel.CurrentText;
+            }
+        }
 
         private void txtSetArea_GotFocus(object sender, RoutedEventArgs e)
         {

@@ -639,10 +639,10 @@ namespace DalnoLor.ViewModel
             }
 
             // Position labels are relative to the clip, so the start shows 0 and the end shows out
-            // − in.
+            // − in; EndPosValue is the absolute end, like the slider and the seek positions.
             CurrentPosTextForText = CNorbelioMiscUtil.PosValueToText(0);
-            EndPosValue = ActualClipOut - ActualClipIn;
-            EndPosTextForText = CNorbelioMiscUtil.PosValueToText(EndPosValue);
+            EndPosValue = ActualClipOut;
+            EndPosTextForText = CNorbelioMiscUtil.PosValueToText(ActualClipOut - ActualClipIn);
             
         }
         /// <summary>
