@@ -41,6 +41,7 @@ public class ExportTests : IDisposable
         Assert.True(model.InsertColorBoxObjectWithText(Guid.NewGuid(), 2, Color.Red, new CTextInfo { strText = "End", durationDisp = 3 * Second }, eTextClipKind.Ending));
         Assert.True(model.AppendAudioObject(song));
         model.TransitionChange(eTransitionStyle.kCrossDissolve);
+        model.KenBurnsChange(true);
         model.ReplaceCachedStoryboardToOriginal(new List<string> { "", "", "" }, true);
 
         string[] lines = ExportLines(model, Path.Combine(m_folder.Folder, "out.mp4"));
@@ -48,7 +49,7 @@ public class ExportTests : IDisposable
         {
             "format=eFormatMP4 video=eH264 1280x720 30fps 8000000bps audio=eAAC 2ch 48000Hz 16bit fadeout=True",
             "duration=17 style=1 videoVolume=on volume=on",
-            "clip 1: start=0 length=5 image=\"" + a + "\" transition=none",
+            "clip 1: start=0 length=5 image=\"" + a + "\" kenburns=0.4,0.4,1.5,0.5,0.5,1 transition=none",
             "clip 2: start=5 length=4 movie=\"" + movie + "\" in=2 out=6 transition=kFade 1",
             "clip 3: start=9 length=3 color=#FFFF0000 text=\"End\" textStart=0 textEnd=3 transition=kFade 1",
             "clip 4: start=12 length=5 color=#FF000000 transition=kFade 1",

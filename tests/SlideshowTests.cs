@@ -98,6 +98,21 @@ public class SlideshowTests : IDisposable
     }
 
     [Fact]
+    public void APictureThatIsGoneIsReportedAsATimelineError()
+    {
+        string gone = m_folder.File("gone.jpg");
+        var viewModel = Show(new CQuaroNex(m_folder.Config("image=" + gone)));
+        Assert.True(viewModel.MakeTimeline());
+        System.IO.File.Delete(gone);
+        Assert.True(viewModel.Start(true));
+        lock (m_events)
+        {
+            Assert.Equal(new[] { "eSetTimeLine 2" }, m_events);
+        }
+        viewModel.Dispose();
+    }
+
+    [Fact]
     public unsafe void SettingsSavedByOneInstanceAreReadByTheNext()
     {
         var model = new CQuaroNex(m_folder.Config("image=" + m_folder.File("a.jpg")));

@@ -276,7 +276,11 @@ internal unsafe partial class Module1
         return GetSlideshowSettingInt((void*)engine.Model, "duration", 5) * 1000L;
     }
 
-    /// <summary>Shows the picture at index: its start is reported now and its end after the duration.</summary>
+    /// <summary>The error eSetTimeLine reports for a picture whose file is gone (4098 would be out of resources).</summary>
+    internal const int SlideshowErrorFileNotFound = 2;
+
+    /// <summary>Shows the picture at index: its start is reported now and its end after the duration;
+    /// a picture that can't be read is reported as an eSetTimeLine error.</summary>
     private static bool PlayPicture(CNorbelioSlideshowEngine* e, int index, bool bPlay)
     {
         SlideshowEngineState engine = SlideshowEngine(e);
@@ -285,8 +289,13 @@ internal unsafe partial class Module1
             return false;
         Stop(e);
         model.CurrentIndex = index;
-        engine.Playing = bPlay;
         engine.Suspended = false;
+        if (!File.Exists(model.Timeline[index]))
+        {
+            engine.Notify?.Invoke((int)eEngineEvent.eSetTimeLine, SlideshowErrorFileNotFound);
+            return true;
+        }
+        engine.Playing = bPlay;
         engine.Notify?.Invoke((int)eEngineEvent.ePlayPictureStart, index);
         engine.Notify?.Invoke((int)eEngineEvent.ePaintingUpdated, index);
         if (bPlay)

@@ -274,11 +274,13 @@ namespace moviecreatormodel
         }
 
         /// <summary>
-        /// Lays the storyboard on the timeline: m_iPlayTimeList gets each item's end (the tail colour
-        /// box is not an item); returns the timeline's length.
+        /// Lays the storyboard on the timeline, the Ken Burns setting applied to every image:
+        /// m_iPlayTimeList gets each item's end (the tail colour box is not an item); returns the
+        /// timeline's length.
         /// </summary>
         public unsafe long UpdateTimelineObject()
         {
+            this.KenBurnsChange(this.m_bKenBurnsEnable);
             long duration = Module1.UpdateTimeline(this.m_pTimelineObject, this.m_pobjMgr);
             List<long> ends = Module1.GetTimelineClipEnds(this.m_pTimelineObject);
             this.m_iPlayTimeList.Clear();
