@@ -92,18 +92,26 @@ namespace DalnoLor.View
             List<string> orgFilePathList = new List<string>();
             if (ViewModel.SetupTimelineFromConfig(false, ref bSourceCountIsOver, ref orgFilePathList))
             {
-                List<Guid> guids = new List<Guid>();
-                ViewModel.GetStoryboardGuidList(guids);
-                for (int i = 0; i < guids.Count; i++)
-                {
-                    StoryboardPanel panel = ViewModel.CreateStoryBoardPanelForConfig(guids[i], (i < orgFilePathList.Count) ? orgFilePathList[i] : string.Empty);
-                    if (panel != null)
-                    {
-                        AddPanel(panel, PanelList.Count);
-                    }
-                }
+                AddPanelsOfStoryboard(orgFilePathList, ViewModel.CreateStoryBoardPanelForConfig);
             }
             OnStoryboardChanged();
+        }
+
+        /// <summary>
+        /// A panel for each item of the model's storyboard; an item create gives no panel for is left out.
+        /// </summary>
+        private void AddPanelsOfStoryboard(List<string> orgFilePaths, Func<Guid, string, StoryboardPanel> create)
+        {
+            List<Guid> guids = new List<Guid>();
+            ViewModel.GetStoryboardGuidList(guids);
+            for (int i = 0; i < guids.Count; i++)
+            {
+                StoryboardPanel panel = create(guids[i], (i < orgFilePaths.Count) ? orgFilePaths[i] : string.Empty);
+                if (panel != null)
+                {
+                    AddPanel(panel, PanelList.Count);
+                }
+            }
         }
 
         private void Window_Closing(object sender, CancelEventArgs e)
@@ -174,16 +182,7 @@ namespace DalnoLor.View
         public void RestoreStoryboard(List<string> orgFilePaths)
         {
             ResetPanelList();
-            List<Guid> guids = new List<Guid>();
-            ViewModel.GetStoryboardGuidList(guids);
-            for (int i = 0; i < guids.Count; i++)
-            {
-                StoryboardPanel panel = ViewModel.CreateStoryBoardPanelForRestore(guids[i], (i < orgFilePaths.Count) ? orgFilePaths[i] : string.Empty);
-                if (panel != null)
-                {
-                    AddPanel(panel, PanelList.Count);
-                }
-            }
+            AddPanelsOfStoryboard(orgFilePaths, ViewModel.CreateStoryBoardPanelForRestore);
             OnStoryboardChanged();
         }
 
