@@ -26,7 +26,7 @@ public class StringTableTests
     }
 
     [Fact]
-    public void RedirectAddressIsAskedWithoutFollowingIt()
+    public async Task RedirectAddressIsAskedWithoutFollowingIt()
     {
         int port = FreePort();
         string prefix = "http://127.0.0.1:" + port + "/";
@@ -42,7 +42,7 @@ public class StringTableTests
                 context.Response.Close();
             });
             Assert.Equal(prefix + "download/codec?lang=en", new CQuaroNex(null).GetRedirectURL(prefix + "redirect?code=en01"));
-            Assert.True(serve.Wait(5000));
+            Assert.Same(serve, await Task.WhenAny(serve, Task.Delay(5000)));
         }
         Assert.Equal("", new CQuaroNex(null).GetRedirectURL("http://127.0.0.1:" + FreePort() + "/redirect"));
         Assert.Equal("", new CQuaroNex(null).GetRedirectURL(null));

@@ -223,8 +223,8 @@ namespace DalnoLor.ViewModel
 			if(CounterVisibility == System.Windows.Visibility.Visible)
 			{
 				// The storyboard index is polled only when the counter is shown, which happens
-				// only for conversion exports.
-				CounterNume = Model.GetPlayingStoryboardIndex(ProcessedValue);
+				// only for conversion exports; the counter counts the movies from 1.
+				CounterNume = Model.GetPlayingStoryboardIndex(ProcessedValue) + 1;
 			}
 		}
 
