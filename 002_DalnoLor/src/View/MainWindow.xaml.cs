@@ -427,12 +427,20 @@ namespace DalnoLor.View
             ViewModel.OnChangeSliderValue(sliderPosition.Value);
         }
 
-        private void rbPlayTime_Checked(object sender, RoutedEventArgs e)
+        /// <summary>
+        /// The user picked normal playback or fitting to the music; the buttons then show what the
+        /// view model took (fitting fails without images or with unsuitable music).
+        /// </summary>
+        private void rbPlayTime_Click(object sender, RoutedEventArgs e)
         {
-            if (IsLoaded)
-            {
-                ViewModel.OnChangeBgmPlay(rbAdjustBgmPlay.IsChecked == true);
-            }
+            ViewModel.OnChangeBgmPlay(sender == rbAdjustBgmPlay);
+            rbAdjustBgmPlay.SetCurrentValue(ToggleButton.IsCheckedProperty, ViewModel.IsCheckedAdjustBgmPlay);
+            rbNormalPlay.SetCurrentValue(ToggleButton.IsCheckedProperty, !ViewModel.IsCheckedAdjustBgmPlay);
+        }
+
+        private void chkbKenBurns_Click(object sender, RoutedEventArgs e)
+        {
+            ViewModel.OnChangeKenBurnsState(chkbKenBurns.IsChecked == true);
         }
 
         private void chkbVolume_Click(object sender, RoutedEventArgs e)
