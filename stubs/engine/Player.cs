@@ -138,7 +138,8 @@ internal unsafe partial class Module1
         {
             HaltPlayer(player);
             player.NotifyWindow = hNotify;
-            if (player.Position >= player.Duration)
+            // At the end there is nothing to play, but a job still finishes.
+            if (player.Position >= player.Duration && player.OnFinished == null)
                 return;
             player.Playing = true;
             player.PlayStartedAt = DateTime.UtcNow;

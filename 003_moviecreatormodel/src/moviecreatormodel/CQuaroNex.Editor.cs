@@ -143,7 +143,11 @@ namespace moviecreatormodel
         /// </summary>
         public void SetMovieTrimInOut(Guid guid, long nInPos, long nOutPos)
         {
-            StoryBoardObjectState obj = this.GetStoryBoardObjectStateByGuid(guid);
+            this.SetMovieTrimInOutOf(this.GetStoryBoardObjectStateByGuid(guid), nInPos, nOutPos);
+        }
+
+        private void SetMovieTrimInOutOf(StoryBoardObjectState obj, long nInPos, long nOutPos)
+        {
             if ((obj != null) && (obj.Kind == StoryBoardKind.Movie))
             {
                 obj.TrimIn = Math.Max(0, Math.Min(nInPos, obj.SourceDuration));

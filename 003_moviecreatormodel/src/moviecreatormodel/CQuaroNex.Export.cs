@@ -41,7 +41,7 @@ namespace moviecreatormodel
 
         /// <summary>
         /// The config's movies that exist, with what the engine reads of them (the unreadable ones with
-        /// null when asked for); missing ones go to the missing file list. The timeline gets their lengths, and m_iPlayTimeList their ends.
+        /// null when asked for). The timeline gets their lengths, and m_iPlayTimeList their ends.
         /// </summary>
         private unsafe List<KeyValuePair<string, MovieInfo>> PrepareConfigMovies(bool bIncludeUnreadable)
         {
@@ -52,7 +52,6 @@ namespace moviecreatormodel
             {
                 if (!File.Exists(path))
                 {
-                    this.m_strMissingFileList.Add(path);
                     continue;
                 }
                 MovieInfo info = Module1.ReadMovieInfo(path);

@@ -22,17 +22,18 @@ namespace moviecreatormodel
             this.m_restoredOrgFilePathList.Clear();
             foreach (XElement item in root.Elements("item"))
             {
-                StoryBoardObjectState obj;
                 Guid guid = Guid.NewGuid();
                 string kind = (string)item.Attribute("kind");
                 string path = (string)item.Attribute("path") ?? String.Empty;
                 string orgPath = String.Empty;
+                CNorbelioStoryBoardObject* pObj;
                 if (kind == "color")
                 {
-                    obj = new StoryBoardObjectState();
-                    obj.Kind = StoryBoardKind.ColorBox;
-                    obj.Duration = (long)item.Attribute("duration");
-                    obj.Color = (uint)item.Attribute("color");
+                    StoryBoardObjectState color = new StoryBoardObjectState();
+                    color.Kind = StoryBoardKind.ColorBox;
+                    color.Duration = (long)item.Attribute("duration");
+                    color.Color = (uint)item.Attribute("color");
+                    pObj = Module1.CreateStoryBoardObject(color);
                 }
                 else
                 {
@@ -47,20 +48,15 @@ namespace moviecreatormodel
                         path = this.MakeCacheFilePath(guid);
                         Module1.DevelopRawImage(orgPath, path);
                     }
-                    CNorbelioStoryBoardObject* pMedia = this.CreateMediaObject(path, kind == "movie");
-                    if (pMedia == null)
+                    pObj = this.CreateMediaObject(path, kind == "movie");
+                    if (pObj == null)
                     {
                         errFiles.Add(path);
                         continue;
                     }
-                    obj = Module1.StoryBoardObject(pMedia);
-                    if (obj.Kind == StoryBoardKind.Movie)
-                    {
-                        obj.TrimIn = (long)item.Attribute("trimIn");
-                        obj.TrimOut = (long)item.Attribute("trimOut");
-                    }
-                    Module1.delete(pMedia, 16ul);
+                    this.SetMovieTrimInOutOf(Module1.StoryBoardObject(pObj), (long)item.Attribute("trimIn"), (long)item.Attribute("trimOut"));
                 }
+                StoryBoardObjectState obj = Module1.StoryBoardObject(pObj);
                 XElement text = item.Element("text");
                 if (text != null)
                 {
@@ -78,7 +74,7 @@ namespace moviecreatormodel
                     obj.Text.IsFontSpecified = (bool)text.Attribute("fontSpecified");
                     obj.Text.Kind = (int?)text.Attribute("kind") ?? 0;
                 }
-                Module1.AppendStoryBoardObject(this.m_pobjMgr, Module1.CreateStoryBoardObject(obj));
+                Module1.AppendStoryBoardObject(this.m_pobjMgr, pObj);
                 this.m_storyBoardGuidList.Add(guid);
                 this.m_restoredOrgFilePathList.Add(orgPath);
             }

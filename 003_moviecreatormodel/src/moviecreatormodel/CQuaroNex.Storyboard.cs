@@ -24,7 +24,8 @@ namespace moviecreatormodel
         private static readonly int[] RepeatCountTable = { 1, 2, 3, 5 };
 
         /// <summary>
-        /// Creates the native objects; the config is read from the file the program was started with.
+        /// Creates the native objects; the config is read from the file the program was started with,
+        /// and the files it names that are missing are listed for GetMissingFileInConfigList.
         /// </summary>
         public unsafe CQuaroNex(string strConfigFilePath)
         {
@@ -47,6 +48,7 @@ namespace moviecreatormodel
             if (!String.IsNullOrEmpty(strConfigFilePath))
             {
                 this.m_pConfig = Module1.ReadConfigFile(strConfigFilePath);
+                this.m_strMissingFileList.AddRange(this.GetFilePathsInConfig().FindAll(path => !System.IO.File.Exists(path)));
             }
             this.AddColorBoxToTail();
         }
@@ -159,7 +161,7 @@ namespace moviecreatormodel
 
         /// <summary>
         /// Adds the config's sources to the storyboard, each with a new guid, before the tail colour box.
-        /// Missing files go to the missing file list; past MaxStoryBoardCount the rest is left out and
+        /// Missing files are left out (the constructor listed them); past MaxStoryBoardCount the rest is left out and
         /// bSourceCountIsOver is set. orgFilePathList gets each added item's original path ("" when the
         /// item is the file itself).
         /// </summary>
@@ -188,7 +190,6 @@ namespace moviecreatormodel
                 }
                 if (!System.IO.File.Exists(source.Value))
                 {
-                    this.m_strMissingFileList.Add(source.Value);
                     continue;
                 }
                 if (this.m_storyBoardGuidList.Count >= MaxStoryBoardCount)
