@@ -60,6 +60,7 @@ namespace moviecreatormodel
 
         private unsafe void ReleaseNativeResources()
         {
+            this.ReleaseTextObjects();
             Module1.DeleteObjectManager(this.m_pobjMgr);
             this.m_pobjMgr = null;
             Module1.DeleteObjectManager(this.m_pobjMgrForExport);
