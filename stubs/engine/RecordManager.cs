@@ -63,6 +63,11 @@ internal unsafe partial class Module1
         return StateOf<RecordManagerState>(h).Folder;
     }
 
+    private static bool IsLockedRecordFile(string file)
+    {
+        return new RecordState { FilePath = file, Root = XElement.Load(file) }.Locked;
+    }
+
     internal static int GetRecordCount(CNorbelioRecordManager* h)
     {
         return RecordFiles(h).Count;
@@ -126,13 +131,7 @@ internal unsafe partial class Module1
         ReleaseRecord(h, pRecord);
         if (locked)
             return true;
-        int lockedCount = 0;
-        foreach (string file in RecordFiles(h))
-        {
-            if ((string)XElement.Load(file).Attribute("locked") == "true")
-                lockedCount++;
-        }
-        return lockedCount < MaxRecordCount - 1;
+        return RecordFiles(h).Count(IsLockedRecordFile) < MaxRecordCount - 1;
     }
 
     internal static uint DeleteRecordAt(CNorbelioRecordManager* h, bool bDeleteFiles, int index)
@@ -171,7 +170,7 @@ internal unsafe partial class Module1
         List<string> files = RecordFiles(h);
         while (files.Count >= MaxRecordCount)
         {
-            int oldestUnlocked = files.FindLastIndex(file => (string)XElement.Load(file).Attribute("locked") != "true");
+            int oldestUnlocked = files.FindLastIndex(file => !IsLockedRecordFile(file));
             if (oldestUnlocked < 0)
                 return RecordLocked;
             if (DeleteRecordAt(h, true, oldestUnlocked) != RecordSucceed)

@@ -66,6 +66,12 @@ internal unsafe partial class Module1
         return StateOf<SlideshowEngineState>(e);
     }
 
+    /// <summary>The model the engine shows.</summary>
+    private static SlideshowModelState EngineModel(CNorbelioSlideshowEngine* e)
+    {
+        return SlideshowModel((void*)SlideshowEngine(e).Model);
+    }
+
     /// <summary>Constructs the model in its block and reads the saved settings.</summary>
     internal static CNorbelioSlideshowModel* InitializeSlideshowModel(CNorbelioSlideshowModel* pModel)
     {
@@ -324,7 +330,7 @@ internal unsafe partial class Module1
 
     internal static bool MoveToNextTimeline(CNorbelioSlideshowEngine* e, bool bPlay)
     {
-        return PlayPicture(e, SlideshowModel((void*)SlideshowEngine(e).Model).CurrentIndex + 1, bPlay);
+        return PlayPicture(e, EngineModel(e).CurrentIndex + 1, bPlay);
     }
 
     internal static bool MoveToTimeline(CNorbelioSlideshowEngine* e, int index, bool bPlay)
@@ -334,13 +340,13 @@ internal unsafe partial class Module1
 
     internal static bool CanNext(CNorbelioSlideshowEngine* e)
     {
-        SlideshowModelState model = SlideshowModel((void*)SlideshowEngine(e).Model);
+        SlideshowModelState model = EngineModel(e);
         return model != null && model.CurrentIndex < model.Timeline.Count - 1;
     }
 
     internal static bool CanPrev(CNorbelioSlideshowEngine* e)
     {
-        SlideshowModelState model = SlideshowModel((void*)SlideshowEngine(e).Model);
+        SlideshowModelState model = EngineModel(e);
         return model != null && model.CurrentIndex > 0;
     }
 
@@ -351,7 +357,7 @@ internal unsafe partial class Module1
 
     internal static bool Prev(CNorbelioSlideshowEngine* e)
     {
-        return CanPrev(e) && PlayPicture(e, SlideshowModel((void*)SlideshowEngine(e).Model).CurrentIndex - 1, !SlideshowEngine(e).Suspended);
+        return CanPrev(e) && PlayPicture(e, EngineModel(e).CurrentIndex - 1, !SlideshowEngine(e).Suspended);
     }
 
     internal static bool Suspend(CNorbelioSlideshowEngine* e)

@@ -227,6 +227,11 @@ namespace moviecreatormodel
         public bool IsModified(string strVersion, List<CAudioItemData> listBGM, long nEndPos)
         {
             this.m_pendingRecordState = this.MakeRecord(strVersion, listBGM, nEndPos);
+            return this.IsPendingStateModified();
+        }
+
+        private bool IsPendingStateModified()
+        {
             return (this.m_lastRecordState == null)
                 || !XNode.DeepEquals(WithoutBookkeeping(this.m_pendingRecordState), WithoutBookkeeping(this.m_lastRecordState));
         }
@@ -236,8 +241,7 @@ namespace moviecreatormodel
         /// </summary>
         public bool SaveLastModel(ref string strThumbnailPath)
         {
-            if ((this.m_pendingRecordState == null)
-                || ((this.m_lastRecordState != null) && XNode.DeepEquals(WithoutBookkeeping(this.m_pendingRecordState), WithoutBookkeeping(this.m_lastRecordState))))
+            if ((this.m_pendingRecordState == null) || !this.IsPendingStateModified())
             {
                 return true;
             }
