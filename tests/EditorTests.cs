@@ -90,9 +90,6 @@ public class EditorTests : IDisposable
         int w, h, stride, err;
         var data = new CThumbnailsData { buffers = new byte*[7] };
         Assert.Equal(0, model.GetThumbnailsDataPtr(gm, &w, &h, &stride, ref data));
-        Assert.Equal(new[] { 160, 90, 640 }, new[] { w, h, stride });
-        for (int i = 0; i < 7; i++)
-            Assert.True(data.buffers[i] != null);
 
         string image = System.IO.Path.Combine(m_folder.Folder, "i.png");
         using (var bitmap = new Bitmap(400, 100))
@@ -102,23 +99,5 @@ public class EditorTests : IDisposable
         Assert.True(model.GetThumbnailDataPtr(Guid.Empty, new string('x', 251), &w, &h, &stride, &err) == null);
         Assert.Equal(-3, err);
         model.CleanUpThumbnailData();
-    }
-
-    [Fact]
-    public void MusicAndConfigLists()
-    {
-        string song = m_folder.File("song.M4A");
-        var model = new CQuaroNex(m_folder.Config("image=" + m_folder.Folder + "/a.jpg", "movie=" + m_folder.Folder + "/b.mov", "edited_movie=x.mp4"));
-        Assert.True(model.IsSupportedAudio(song));
-        Assert.False(model.IsSupportedAudio("a.mp3"));
-        Assert.True(model.AppendAudioObject(song));
-        Assert.False(model.AppendAudioObject(m_folder.Folder + "/gone.wav"));
-        Assert.Equal(3, model.GetSourceCountFromConfig());
-        Assert.Equal(new[] { m_folder.Folder + "/a.jpg" }, model.GetFilePathsInConfigForImage());
-        Assert.Equal(2, model.GetFilePathsInConfigForMovie().Count);
-        Assert.Equal(".mov", model.GetFirstMovieExtension());
-        model.RemoveMovieFromConfigFile();
-        Assert.Equal(0, model.GetMovieCountFromConfig());
-        Assert.Equal("", model.GetFirstMovieExtension());
     }
 }

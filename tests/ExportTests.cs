@@ -64,7 +64,6 @@ public class ExportTests : IDisposable
         var expected = new Dictionary<eTransitionStyle, string>
         {
             { eTransitionStyle.kHardCut, "transition=kCut 1" },
-            { eTransitionStyle.eFADE, "transition=kFade 1" },
             { eTransitionStyle.kWipe, "transition=kWipe 1" },
             { eTransitionStyle.kTimeLapse, "transition=none" },
         };

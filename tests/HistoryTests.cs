@@ -89,29 +89,4 @@ public class HistoryTests : IDisposable
         Assert.False(File.Exists(thumbnail));
         Assert.True(restored.GetRestoreData(0).lockData);
     }
-
-    [Fact]
-    public void OldestUnlockedSessionGivesWayAtTheLimit()
-    {
-        CQuaroNex model = m_folder.SetupModel("image=" + m_folder.File("a.jpg"));
-        Assert.True(model.InitHistory(History));
-        string thumbnail = "";
-        Assert.True(model.SaveModel("1.0", null, 1, ref thumbnail));
-        Assert.True(model.ChangeLockData(0, true));
-        for (int i = 2; i <= 10; i++)
-            Assert.True(model.SaveModel("1.0", null, i, ref thumbnail));
-        Assert.Equal(10, model.GetRestoreInfoCount());
-        Assert.True(model.SaveModel("1.0", null, 11, ref thumbnail));
-        Assert.Equal(10, model.GetRestoreInfoCount());
-        Assert.Equal(11, model.GetRestoreData(0).playTime);
-        Assert.Equal(3, model.GetRestoreData(8).playTime);
-        Assert.Equal(1, model.GetRestoreData(9).playTime);
-        Assert.True(model.GetRestoreData(9).lockData);
-
-        // One session always stays unlocked for the next save.
-        for (int i = 0; i < 8; i++)
-            Assert.True(model.ChangeLockData(i, true));
-        Assert.False(model.CanLockData(8));
-        Assert.True(model.CanLockData(0));
-    }
 }

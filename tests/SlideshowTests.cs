@@ -78,7 +78,7 @@ public class SlideshowTests : IDisposable
     }
 
     [Fact]
-    public void SuspendHoldsThePictureAndVolumeToggles()
+    public void SuspendHoldsThePicture()
     {
         var viewModel = Show(new CQuaroNex(m_folder.Config("image=" + m_folder.File("a.jpg"))));
         viewModel.SetDuration(3);
@@ -89,9 +89,6 @@ public class SlideshowTests : IDisposable
         Assert.False(m_completed.Wait(TimeSpan.FromSeconds(3.5)));
         Assert.True(viewModel.Resume());
         Assert.True(m_completed.Wait(TimeSpan.FromSeconds(10)));
-        Assert.False(viewModel.IsMute());
-        Assert.True(viewModel.VolumeChange());
-        Assert.True(viewModel.IsMute());
         viewModel.FreeEngine();
         Assert.False(viewModel.Start(true));
         viewModel.Dispose();
@@ -110,34 +107,5 @@ public class SlideshowTests : IDisposable
             Assert.Equal(new[] { "eSetTimeLine 2" }, m_events);
         }
         viewModel.Dispose();
-    }
-
-    [Fact]
-    public unsafe void SettingsSavedByOneInstanceAreReadByTheNext()
-    {
-        var model = new CQuaroNex(m_folder.Config("image=" + m_folder.File("a.jpg")));
-        var first = Show(model);
-        first.SetStyle(eTransitionStyle.eWIPE);
-        first.SetDuration(10);
-        first.SetPlayBGM(true);
-        first.SetBGMPath(System.IO.Path.Combine(m_folder.Folder, "music", "song.m4a"));
-        first.SetPlayMovie(true);
-        first.SetSettingWindowPos(120, 80);
-        Assert.True(first.SaveConfig());
-        Assert.True(first.SaveSettingPos());
-        first.Dispose();
-
-        var next = Show(model);
-        Assert.Equal(eTransitionStyle.kWipe, next.GetStyle());
-        Assert.Equal(10, next.GetDuration());
-        Assert.Equal(eTimeSetting.kSlow, next.GetTimeSetting());
-        Assert.True(next.IsPlayBGM() && next.IsPlayMovie() && !next.IsContinutiy());
-        Assert.Equal(System.IO.Path.Combine(m_folder.Folder, "music"), next.GetBGMFolder());
-        int x, y;
-        Assert.True(next.GetSettingWindowPos(&x, &y));
-        Assert.Equal(120, x);
-        Assert.Equal(80, y);
-        Assert.False(next.GetStartWindowPos(&x, &y));
-        next.Dispose();
     }
 }

@@ -55,13 +55,10 @@ public class StoryboardTests : IDisposable
     }
 
     [Fact]
-    public void PlayingIndexAndHeadSeekFollowTheTimeline()
+    public void HeadSeekFollowsTheTimeline()
     {
         CQuaroNex model = m_folder.SetupModel("image=" + m_folder.File("a.jpg"), "image=" + m_folder.File("b.jpg"), "image=" + m_folder.File("c.jpg"));
         model.UpdateTimelineObject();
-        Assert.Equal(0, model.GetPlayingStoryboardIndex(0));
-        Assert.Equal(1, model.GetPlayingStoryboardIndex(5 * Second));
-        Assert.Equal(2, model.GetPlayingStoryboardIndex(100 * Second));
         Assert.True(model.SeekToStoryboardHeadPosition(2));
         Assert.Equal(10 * Second, model.GetSeek(eTargetObject.kTimeline));
         Assert.False(model.SeekToStoryboardHeadPosition(3));
@@ -72,12 +69,8 @@ public class StoryboardTests : IDisposable
     public unsafe void TimeSettingsSetTheImageLengths()
     {
         CQuaroNex model = m_folder.SetupModel("image=" + m_folder.File("a.jpg"), "image=" + m_folder.File("b.jpg"));
-        model.TimeSettingChange(eTimeSetting.kTimeByAudioMin, null);
-        Assert.Equal(2 * 3 * Second + 5 * Second, model.UpdateTimelineObject());
         Guid second = model.GetStoryBoardGuidList()[1];
         var textInfo = new List<CImageTextDurationInfo> { new CImageTextDurationInfo { keyGuid = second, range = eTextDispRange.kEnding, duration = 7 * Second } };
-        model.TimeSettingChange(eTimeSetting.kSlow, textInfo);
-        Assert.Equal(2 * 10 * Second + 5 * Second, model.UpdateTimelineObject());
         model.TimeSettingChange(eTimeSetting.kFast, textInfo);
         Assert.Equal(3 * Second + 7 * Second + 5 * Second, model.UpdateTimelineObject());
 

@@ -13,8 +13,8 @@ namespace DalnoLor.View
     /// </summary>
     public partial class AudioItem : UserControl
     {
-        private readonly MediaPlayer m_player = new MediaPlayer();
-        private bool m_bPlaying;
+        private readonly MediaPlayer player = new MediaPlayer();
+        private bool isPlaying;
 
         /// <summary>
         /// ok is false when the file's length can't be read (not a .wav or .m4a file it understands).
@@ -29,7 +29,7 @@ namespace DalnoLor.View
             txtFileName.Text = Path.GetFileName(path);
             txtLength.Text = CNorbelioMiscUtil.PosValueToText((long)(LengthValue * 10000000), true);
             btnRemove.Visibility = isSample ? Visibility.Hidden : Visibility.Visible;
-            m_player.MediaEnded += (sender, args) => StopPlaying();
+            player.MediaEnded += (sender, args) => StopPlaying();
         }
 
         public MainWindow ParentWindow { get; set; }
@@ -70,22 +70,22 @@ namespace DalnoLor.View
 
         public void StopPlaying()
         {
-            m_player.Stop();
-            m_player.Close();
-            m_bPlaying = false;
+            player.Stop();
+            player.Close();
+            isPlaying = false;
         }
 
         private void btnListen_Click(object sender, RoutedEventArgs e)
         {
-            if (m_bPlaying)
+            if (isPlaying)
             {
                 StopPlaying();
                 return;
             }
             (ParentWindow ?? App.AppMainWindow)?.ViewModel.StopPlayingBgm();
-            m_player.Open(new Uri(FileFullPath));
-            m_player.Play();
-            m_bPlaying = true;
+            player.Open(new Uri(FileFullPath));
+            player.Play();
+            isPlaying = true;
         }
 
         private void btnRemove_Click(object sender, RoutedEventArgs e)

@@ -19,13 +19,13 @@ namespace DalnoLor.View
     /// </summary>
     public partial class MainWindow : Window, IEventListenable
     {
-        private readonly bool m_bLaunchedFromSlideshow;
-        private ProcessingStatusWindow m_processingWindow;
+        private readonly bool isLaunchedFromSlideshow;
+        private ProcessingStatusWindow processingWindow;
 
         public MainWindow(bool bLaunchedFromSlideshow)
         {
             InitializeComponent();
-            m_bLaunchedFromSlideshow = bLaunchedFromSlideshow;
+            isLaunchedFromSlideshow = bLaunchedFromSlideshow;
             PanelList = new List<StoryboardPanel>();
             ViewModel = new CNorbelioMainWindowViewModel(this);
             DataContext = ViewModel;
@@ -73,7 +73,7 @@ namespace DalnoLor.View
                 item.ParentWindow = this;
             }
 
-            if (m_bLaunchedFromSlideshow)
+            if (isLaunchedFromSlideshow)
             {
                 ViewModel.LaunchMovieEditor();
                 string bgmPath = string.Empty;
@@ -148,20 +148,20 @@ namespace DalnoLor.View
         public void OnStartedAddProcess(int count)
         {
             OnFinishedAddProcess();
-            m_processingWindow = new ProcessingStatusWindow();
-            m_processingWindow.Owner = this;
-            m_processingWindow.Denom = count;
-            m_processingWindow.Numer = 0;
-            m_processingWindow.CounterVisibility = (count > 0) ? Visibility.Visible : Visibility.Hidden;
-            m_processingWindow.Show();
+            processingWindow = new ProcessingStatusWindow();
+            processingWindow.Owner = this;
+            processingWindow.Denom = count;
+            processingWindow.Numer = 0;
+            processingWindow.CounterVisibility = (count > 0) ? Visibility.Visible : Visibility.Hidden;
+            processingWindow.Show();
         }
 
         public void OnFinishedAddProcess()
         {
-            if (m_processingWindow != null)
+            if (processingWindow != null)
             {
-                m_processingWindow.Close();
-                m_processingWindow = null;
+                processingWindow.Close();
+                processingWindow = null;
             }
         }
 
@@ -296,9 +296,9 @@ namespace DalnoLor.View
                         AddPanel(panel, PanelList.Count);
                     }
                 }
-                if (m_processingWindow != null)
+                if (processingWindow != null)
                 {
-                    m_processingWindow.Numer = i + 1;
+                    processingWindow.Numer = i + 1;
                 }
             }
             ViewModel.AllowUpdateTimeline = oldAllowUpdate;

@@ -17,7 +17,7 @@ namespace DalnoLor.View
     public partial class StoryboardPanel : UserControl
     {
         private readonly CNorbelioStoryboardPanelViewModel ViewModel;
-        private Point m_dragStart;
+        private Point dragStart;
 
         public StoryboardPanel(Guid guid, eMediaType mediaType, List<ImageSource> thumbnails, string filePath, eTextClipKind textClipKind,
             string dispText, bool isSpecifiedFontUsing, string orgFilePathOfCache)
@@ -84,7 +84,7 @@ namespace DalnoLor.View
 
         private void UserControl_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            m_dragStart = e.GetPosition(null);
+            dragStart = e.GetPosition(null);
             ParentMainWindow?.OnPanelClicked(this, (Keyboard.Modifiers & ModifierKeys.Control) != 0);
         }
 
@@ -93,7 +93,7 @@ namespace DalnoLor.View
         /// </summary>
         private void UserControl_MouseMove(object sender, MouseEventArgs e)
         {
-            Vector moved = e.GetPosition(null) - m_dragStart;
+            Vector moved = e.GetPosition(null) - dragStart;
             if (e.LeftButton == MouseButtonState.Pressed
                 && (Math.Abs(moved.X) > SystemParameters.MinimumHorizontalDragDistance || Math.Abs(moved.Y) > SystemParameters.MinimumVerticalDragDistance)
                 && !(e.OriginalSource is Button))
