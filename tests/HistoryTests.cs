@@ -35,6 +35,7 @@ public class HistoryTests : IDisposable
         model.SetMovieTrimInOut(gm, 2 * Second, 6 * Second);
         model.TransitionChange(eTransitionStyle.kWipe);
         model.TimeSettingChange(eTimeSetting.kSlow, null);
+        model.SetVideosVolume(false);
         Assert.True(model.InsertColorBoxObjectWithText(Guid.NewGuid(), 0, Color.Blue, new CTextInfo { strText = "Hello" }, eTextClipKind.kMessageClip));
         Assert.True(model.IsModified("1.0", bgm, 19 * Second));
         string thumbnail = "";
@@ -80,6 +81,7 @@ public class HistoryTests : IDisposable
         Assert.Equal(new[] { 2 * Second, 6 * Second }, new[] { inPos, outPos });
         Assert.Equal(eTransitionStyle.kWipe, restored.GetTransitonStyle());
         Assert.Equal(eTimeSetting.kSlow, restored.GetTimeSetting());
+        Assert.False(restored.IsVideoVolumeOn());
         Assert.Single(loadedBgm);
         Assert.Equal(song, loadedBgm[0].path);
         Assert.True(loadedBgm[0].bOn);

@@ -30,12 +30,19 @@ namespace DalnoLor
 
         public static System.Drawing.Color StoredBgColorForTitleEnding { get; set; } = System.Drawing.Color.Black;
         public static System.Drawing.Color StoredBgColorForMessage { get; set; } = System.Drawing.Color.Black;
-        public static CTextInfo StoredTextInfoForTitleEnding { get; set; }
-        public static CTextInfo StoredTextInfoForMessage { get; set; }
-        public static CTextInfo StoredTextInfoForOthers { get; set; }
+        public static CTextInfo StoredTextInfoForTitleEnding { get; set; } = DefaultTextInfo();
+        public static CTextInfo StoredTextInfoForMessage { get; set; } = DefaultTextInfo();
+        public static CTextInfo StoredTextInfoForOthers { get; set; } = DefaultTextInfo();
         public static bool IsTitleEndingFontSpecified { get; set; }
         public static bool IsMessageClipFontSpecified { get; set; }
         public static bool IsOtherClipFontSpecified { get; set; }
+
+        /// <summary>A text until the user gives one: the default font, white, centred, over the whole clip.</summary>
+        private static CTextInfo DefaultTextInfo()
+        {
+            return new CTextInfo { strText = string.Empty, font = CommonDefautFont, color = System.Drawing.Color.White,
+                posHorz = eTextPos.kCenter, posVert = eTextPos.kCenter, rangeDisp = eTextDispRange.kEntire };
+        }
 
         public static int StoredExportStyleIndex { get; set; }
         public static int StoredExportFormatIndex { get; set; }

@@ -83,13 +83,14 @@ namespace moviecreatormodel
         }
 
         /// <summary>
-        /// Restores the style, time setting, Ken Burns, time-lapse image duration and the music
+        /// Restores the style, time setting, Ken Burns, the movies' sound, time-lapse image duration and the music
         /// ("bgm" elements with path, on and sample) of a record.
         /// </summary>
         private unsafe bool LoadPresentation(CNorbelioRecordRoot* pRecord, List<CAudioItemData> listBGM)
         {
             XElement root = Module1.Record(pRecord).Root;
             this.m_bKenBurnsEnable = (bool?)root.Attribute("kenBurns") ?? false;
+            this.m_bVideosVolumeOn = (bool?)root.Attribute("videoVolume") ?? true;
             this.TimelapseImageDurationChange((int?)root.Attribute("timelapseImageDuration") ?? 1000000);
             this.TransitionChange((eTransitionStyle)((int?)root.Attribute("style") ?? 0));
             this.TimeSettingChange((eTimeSetting)((int?)root.Attribute("timeSetting") ?? (int)eTimeSetting.kNormal), null);
@@ -128,7 +129,7 @@ namespace moviecreatormodel
 
         /// <summary>
         /// The record of the editing state: storyboard (original files, trims, text clips), music,
-        /// style, time setting, Ken Burns, play time and output path.
+        /// style, time setting, Ken Burns, the movies' sound, play time and output path.
         /// </summary>
         private unsafe XElement MakeRecord(string strVersion, List<CAudioItemData> listBGM, long nEndPos)
         {
@@ -139,6 +140,7 @@ namespace moviecreatormodel
                 new XAttribute("style", (int)this.m_eTransitionStyle),
                 new XAttribute("timeSetting", (int)this.m_eTimeSetting),
                 new XAttribute("kenBurns", this.m_bKenBurnsEnable),
+                new XAttribute("videoVolume", this.m_bVideosVolumeOn),
                 new XAttribute("timelapseImageDuration", this.GetTimelapseImageDuration()));
             for (int i = 0; i < this.m_storyBoardGuidList.Count; i++)
             {
