@@ -1,9 +1,11 @@
 // Stand-in for the native engine's player of the timeline and of the preview object.
 // Nothing is rendered: the position advances by the clock while playing. Events go to the
 // notify window as the engine's message 0x8001 (wParam the event code, lParam the error code)
-// when that window handle is not zero: EC_DEALING_WITH_SEEK when play starts, MEDIA_EVENT_PAUSED
-// and MEDIA_EVENT_STOPPED, and at the end EC_COMPLETE and MEDIA_EVENT_PLAY_FINISHED. A job (an
-// export) runs the player faster than the clock and does its work at the end; Stop cancels it.
+// when that window handle is not zero. Play sends EC_DEALING_WITH_SEEK and MEDIA_EVENT_PAUSED (the
+// views run their timer and offer Pause), pause and stop send EC_DA_COMPLETE and MEDIA_EVENT_STOPPED
+// (they stop the timer and offer Play): these are sent, so a window follows before the call returns.
+// The end, reached on the engine's own thread, posts EC_COMPLETE and MEDIA_EVENT_PLAY_FINISHED. A job
+// (an export) runs the player faster than the clock and does its work at the end; Stop cancels it.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -35,6 +37,9 @@ internal unsafe partial class Module1
     [DllImport("user32.dll")]
     private static extern bool PostMessage(IntPtr hWnd, uint msg, IntPtr wParam, IntPtr lParam);
 
+    [DllImport("user32.dll")]
+    private static extern IntPtr SendMessage(IntPtr hWnd, uint msg, IntPtr wParam, IntPtr lParam);
+
     internal static CNorbelioTimelineObject* CreateTimelineObject()
     {
         return (CNorbelioTimelineObject*)NewObject(new TimelineState());
@@ -49,6 +54,14 @@ internal unsafe partial class Module1
     {
         if (player.NotifyWindow != IntPtr.Zero)
             PostMessage(player.NotifyWindow, WM_ENGINE_EVENT, (IntPtr)eventCode, (IntPtr)(int)errorCode);
+    }
+
+    private static void SendEngineEvents(TimelineState player, int eventCode, int mediaEvent)
+    {
+        if (player.NotifyWindow == IntPtr.Zero)
+            return;
+        SendMessage(player.NotifyWindow, WM_ENGINE_EVENT, (IntPtr)eventCode, IntPtr.Zero);
+        SendMessage(player.NotifyWindow, WM_ENGINE_EVENT, (IntPtr)mediaEvent, IntPtr.Zero);
     }
 
     /// <summary>Runs the player to the end at the given rate, then calls onFinished (a job such as an encode).</summary>
@@ -164,7 +177,7 @@ internal unsafe partial class Module1
                 PostEngineEvent(target, (int)MediaEventType.MEDIA_EVENT_PLAY_FINISHED);
             }, player, remaining, Timeout.Infinite);
         }
-        PostEngineEvent(player, (int)eEventCode.EC_DEALING_WITH_SEEK);
+        SendEngineEvents(player, (int)eEventCode.EC_DEALING_WITH_SEEK, (int)MediaEventType.MEDIA_EVENT_PAUSED);
     }
 
     internal static void Pause(CNorbelioElementObject* pElement)
@@ -172,7 +185,7 @@ internal unsafe partial class Module1
         TimelineState player = Player(pElement);
         lock (player.Lock)
             HaltPlayer(player);
-        PostEngineEvent(player, (int)MediaEventType.MEDIA_EVENT_PAUSED);
+        SendEngineEvents(player, (int)eEventCode.EC_DA_COMPLETE, (int)MediaEventType.MEDIA_EVENT_STOPPED);
     }
 
     /// <summary>Stops and goes back to the head.</summary>
@@ -186,7 +199,7 @@ internal unsafe partial class Module1
             player.OnFinished = null;
             player.Rate = 1.0;
         }
-        PostEngineEvent(player, (int)MediaEventType.MEDIA_EVENT_STOPPED);
+        SendEngineEvents(player, (int)eEventCode.EC_DA_COMPLETE, (int)MediaEventType.MEDIA_EVENT_STOPPED);
     }
 
     /// <summary>One frame forward (step 1) or back (step -1), paused.</summary>
