@@ -91,9 +91,7 @@ public class EditorTests : IDisposable
         var data = new CThumbnailsData { buffers = new byte*[7] };
         Assert.Equal(0, model.GetThumbnailsDataPtr(gm, &w, &h, &stride, ref data));
 
-        string image = System.IO.Path.Combine(m_folder.Folder, "i.png");
-        using (var bitmap = new Bitmap(400, 100))
-            bitmap.Save(image, System.Drawing.Imaging.ImageFormat.Png);
+        string image = m_folder.Picture("i.png", 400, 100);
         Assert.True(model.GetThumbnailDataPtr(Guid.Empty, image, &w, &h, &stride, &err) != null);
         Assert.Equal(new[] { 160, 40, 0 }, new[] { w, h, err });
         Assert.True(model.GetThumbnailDataPtr(Guid.Empty, new string('x', 251), &w, &h, &stride, &err) == null);

@@ -24,7 +24,7 @@ public class ExportTests : IDisposable
         Thread.Sleep(100);
     }
 
-    private static string[] ExportLines(CQuaroNex model, string path)
+    internal static string[] ExportLines(CQuaroNex model, string path)
     {
         Assert.True(model.ExportFile(path, eExportFormatType.eFormatMP4, eExportCodecType.eH264, eExportCodecType.eAAC, 1280, 720, 30, 8000000, 2, 48000, 16, true));
         WaitForFile(path);

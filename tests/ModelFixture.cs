@@ -23,6 +23,15 @@ public sealed class ModelFolder : IDisposable
         return path;
     }
 
+    /// <summary>A PNG picture of the given size.</summary>
+    public string Picture(string name, int width, int height)
+    {
+        string path = Path.Combine(Folder, name);
+        using (var bitmap = new System.Drawing.Bitmap(width, height))
+            bitmap.Save(path, System.Drawing.Imaging.ImageFormat.Png);
+        return path;
+    }
+
     /// <summary>An MP4 holding only the boxes that give its length, frame size and frame rate.</summary>
     public string Movie(string name, int seconds, int width, int height, int fps)
     {

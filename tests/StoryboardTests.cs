@@ -74,16 +74,27 @@ public class StoryboardTests : IDisposable
         model.TimeSettingChange(eTimeSetting.kFast, textInfo);
         Assert.Equal(3 * Second + 7 * Second + 5 * Second, model.UpdateTimelineObject());
 
+        // A style change as the editor makes it: the style, then the time setting of its kind. The
+        // pictures then last the starting 0.5 s, shown twice.
         model.TransitionChange(eTransitionStyle.kTimeLapse);
-        model.TimelapseImageDurationChange(2000000);
-        model.TimeSettingChange(eTimeSetting.kTimelapsTimeByImages, null);
-        Assert.Equal(2 * 5 * 2000000 + 5 * Second, model.UpdateTimelineObject());
+        model.TimeSettingChange(eTimeSetting.kTimelapsTimeByAudioMax, null);
+        Assert.Equal(2 * 2 * 5000000 + 5 * Second, model.UpdateTimelineObject());
 
         model.SetBgmTotalDuration(4 * Second);
         long duration;
         uint loops;
         model.GetDurationAndLoopCountForAdjustBgm(&duration, &loops);
         Assert.Equal(2 * Second, duration);
-        Assert.Equal(10u, loops);
+        Assert.Equal(4u, loops);
+    }
+
+    [Fact]
+    public void KenBurnsPansEachPictureByItsShape()
+    {
+        CQuaroNex model = m_folder.SetupModel("image=" + m_folder.Picture("tall.png", 300, 800), "image=" + m_folder.Picture("wide.png", 800, 300));
+        model.KenBurnsChange(true);
+        string[] clips = ExportTests.ExportLines(model, System.IO.Path.Combine(m_folder.Folder, "out.mp4")).Where(l => l.StartsWith("clip")).ToArray();
+        Assert.Contains(" kenburns=0.5,0.25,1,0.5,0.75,1 ", clips[0]);
+        Assert.Contains(" kenburns=0.6,0.4,1.5,0.5,0.5,1 ", clips[1]);
     }
 }

@@ -137,6 +137,21 @@ internal unsafe partial class Module1
         return hdlr >= 0 && hdlr + 16 <= text.Length && text.Substring(hdlr + 12, 4) == "vide";
     }
 
+    /// <summary>A picture's width and height from its header; empty when it can't be read.</summary>
+    internal static Size ReadImageSize(string strPath)
+    {
+        try
+        {
+            using (FileStream stream = File.OpenRead(strPath))
+            using (Image image = Image.FromStream(stream, false, false))
+                return image.Size;
+        }
+        catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is ArgumentException || e is ExternalException)
+        {
+            return Size.Empty;
+        }
+    }
+
     internal const int ThumbnailWidth = 160;
     internal const int ThumbnailHeight = 90;
     private static readonly List<IntPtr> s_thumbnailBuffers = new List<IntPtr>();

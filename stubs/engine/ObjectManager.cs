@@ -64,7 +64,7 @@ internal sealed class ObjectManagerState
     public readonly List<IntPtr> SubObjects = new List<IntPtr>();
     public readonly List<string> Bgm = new List<string>();
     public bool TimelapseMode;
-    public uint TimelapseImageDuration = 1000000;
+    public uint TimelapseImageDuration = 5000000;
     public long ImageDuration = 50000000;
     public int RepeatCount = 1;
     public long BgmTotalDuration;
@@ -382,7 +382,11 @@ internal unsafe partial class Module1
     {
         int largest = 0;
         foreach (IntPtr p in Manager(pMgr).StoryBoard)
-            largest = Math.Max(largest, StoryBoardObject((CNorbelioStoryBoardObject*)p).Height);
+        {
+            StoryBoardObjectState obj = StoryBoardObject((CNorbelioStoryBoardObject*)p);
+            if (obj.Kind == StoryBoardKind.Movie)
+                largest = Math.Max(largest, obj.Height);
+        }
         if (largest == 0)
             return candidate;
         int index = 0;

@@ -30,12 +30,29 @@ namespace DalnoLor.View
             ViewModel = new CNorbelioMainWindowViewModel(this);
             DataContext = ViewModel;
             listBoxAudios.ItemsSource = ViewModel.audioCollection;
-            cmbbStyle.SelectionChanged += (sender, args) => ViewModel.IndexOfStyleCombo = cmbbStyle.SelectedIndex;
+            cmbbStyle.SelectionChanged += cmbbStyle_SelectionChanged;
             cmbbTimelapseImageDuration.SelectionChanged += (sender, args) => ViewModel.IndexOfTimelapseImageDurationCombo = cmbbTimelapseImageDuration.SelectedIndex;
             ViewModel.PropertyChanged += ViewModel_PropertyChanged;
         }
 
         public CNorbelioMainWindowViewModel ViewModel { get; private set; }
+
+        /// <summary>
+        /// The user's style change also takes the playback time of the style's kind (time-lapse or not)
+        /// and lays the timeline out again, by giving the playback-time combo its index anew. A style the
+        /// model already has (a restore showing it) changes nothing more.
+        /// </summary>
+        private void cmbbStyle_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            bool byUser = cmbbStyle.SelectedIndex != (int)App.GetAbsoluteModel().GetTransitonStyle();
+            ViewModel.IndexOfStyleCombo = cmbbStyle.SelectedIndex;
+            if (byUser)
+            {
+                int index = ViewModel.IndexOfNormalPlaybackCombo;
+                ViewModel.IndexOfNormalPlaybackCombo = -1;
+                ViewModel.IndexOfNormalPlaybackCombo = index;
+            }
+        }
 
         /// <summary>The storyboard's panels, in the storyboard's order.</summary>
         public List<StoryboardPanel> PanelList { get; private set; }
@@ -471,6 +488,7 @@ namespace DalnoLor.View
             if (dialog.ShowDialog(this) == true)
             {
                 AddAudioFile(dialog.FileName);
+                OnStoryboardChanged();
             }
         }
         #endregion

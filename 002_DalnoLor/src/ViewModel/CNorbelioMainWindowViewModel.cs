@@ -117,7 +117,7 @@ namespace DalnoLor.ViewModel
 
         Visibility _ImageDurationVisibility;
 
-        int _IndexOfNormalPlaybackCombo;
+        int _IndexOfNormalPlaybackCombo = 1;
 
         bool _AllowUpdateTimeline = true;
 

@@ -91,7 +91,7 @@ namespace moviecreatormodel
             XElement root = Module1.Record(pRecord).Root;
             this.m_bKenBurnsEnable = (bool?)root.Attribute("kenBurns") ?? false;
             this.m_bVideosVolumeOn = (bool?)root.Attribute("videoVolume") ?? true;
-            this.TimelapseImageDurationChange((int?)root.Attribute("timelapseImageDuration") ?? 1000000);
+            this.TimelapseImageDurationChange((int?)root.Attribute("timelapseImageDuration") ?? 5000000);
             this.TransitionChange((eTransitionStyle)((int?)root.Attribute("style") ?? 0));
             this.TimeSettingChange((eTimeSetting)((int?)root.Attribute("timeSetting") ?? (int)eTimeSetting.kNormal), null);
             if (listBGM != null)

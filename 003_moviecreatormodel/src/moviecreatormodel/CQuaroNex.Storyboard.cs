@@ -156,6 +156,9 @@ namespace moviecreatormodel
             else
             {
                 obj.Kind = StoryBoardKind.Image;
+                System.Drawing.Size size = Module1.ReadImageSize(strPath);
+                obj.Width = size.Width;
+                obj.Height = size.Height;
             }
             return Module1.CreateStoryBoardObject(obj);
         }
