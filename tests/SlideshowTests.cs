@@ -9,6 +9,7 @@ public class SlideshowTests : IDisposable
     private readonly ModelFolder m_folder = new ModelFolder();
     private readonly List<string> m_events = new List<string>();
     private readonly ManualResetEventSlim m_completed = new ManualResetEventSlim();
+    private int m_paintings;
 
     public SlideshowTests()
     {
@@ -27,6 +28,8 @@ public class SlideshowTests : IDisposable
         {
             if (notifyCommand != (int)eEngineEvent.ePaintingUpdated)
                 m_events.Add((eEngineEvent)notifyCommand + " " + value);
+            else
+                m_paintings++;
         }
         if (notifyCommand == (int)eEngineEvent.ePlayPictureComplete)
             m_completed.Set();
@@ -41,16 +44,18 @@ public class SlideshowTests : IDisposable
     }
 
     [Fact]
-    public void ThreePicturesPlayInOrderAndLoop()
+    public void PicturesAndAMoviePlayInOrderAndLoop()
     {
-        var model = new CQuaroNex(m_folder.Config("mode=slideshow", "image=" + m_folder.File("a.jpg"), "movie=" + m_folder.File("m.mp4"),
-            "image=" + m_folder.File("b.jpg"), "image=" + m_folder.File("c.jpg")));
+        var model = new CQuaroNex(m_folder.Config("mode=slideshow", "image=" + m_folder.File("a.jpg"), "movie=" + m_folder.Movie("m.mp4", 1, 640, 480, 30),
+            "image=" + m_folder.Folder + "/gone.jpg", "image=" + m_folder.File("b.jpg")));
         var viewModel = Show(model);
-        viewModel.SetDuration(3);
+        viewModel.SetDuration(10);
         viewModel.SetContinutiy(true);
+        Assert.False(viewModel.IsShowIncludeMovieWarning());
+        viewModel.SetPlayMovie(true);
+        // The picture that is gone is left out; the movie comes after the pictures.
         Assert.True(viewModel.MakeTimeline());
         Assert.Equal(3, viewModel.GetSourceCount());
-        Assert.True(viewModel.IsShowIncludeMovieWarning());
         Assert.True(viewModel.PreparePreview(new IntPtr(1)));
         Assert.True(viewModel.Start(true));
         Assert.False(viewModel.CanPrev());
@@ -62,7 +67,8 @@ public class SlideshowTests : IDisposable
         Assert.True(viewModel.IsLastTimeline());
         Assert.False(viewModel.CanNext());
         Assert.False(viewModel.Next());
-        Assert.True(m_completed.Wait(TimeSpan.FromSeconds(10)));
+        // The movie plays for its own second, not for the pictures' ten.
+        Assert.True(m_completed.Wait(TimeSpan.FromSeconds(5)));
         Assert.True(viewModel.IsContinutiy() && !viewModel.IsElapsedMaxTime());
         Assert.True(viewModel.MoveToTimeline(0, true));
         viewModel.Stop();
@@ -78,19 +84,35 @@ public class SlideshowTests : IDisposable
     }
 
     [Fact]
-    public void SuspendHoldsThePicture()
+    public void SuspendHoldsThePictureThroughNext()
     {
-        var viewModel = Show(new CQuaroNex(m_folder.Config("image=" + m_folder.File("a.jpg"))));
+        var viewModel = Show(new CQuaroNex(m_folder.Config("image=" + m_folder.File("a.jpg"), "image=" + m_folder.File("b.jpg"))));
         viewModel.SetDuration(3);
         Assert.True(viewModel.MakeTimeline());
         Assert.True(viewModel.Start(true));
         Assert.True(viewModel.Suspend());
         Assert.False(viewModel.Suspend());
+        Assert.True(viewModel.Next());
         Assert.False(m_completed.Wait(TimeSpan.FromSeconds(3.5)));
         Assert.True(viewModel.Resume());
         Assert.True(m_completed.Wait(TimeSpan.FromSeconds(10)));
         viewModel.FreeEngine();
         Assert.False(viewModel.Start(true));
+        viewModel.Dispose();
+    }
+
+    [Fact]
+    public void TheEndOfATransitionIsReported()
+    {
+        var viewModel = Show(new CQuaroNex(m_folder.Config("image=" + m_folder.File("a.jpg"))));
+        viewModel.SetStyle(eTransitionStyle.eFADE);
+        Assert.True(viewModel.MakeTimeline());
+        Assert.True(viewModel.Start(true));
+        Assert.True(viewModel.IsPlayTransition());
+        Thread.Sleep(1500);
+        Assert.False(viewModel.IsPlayTransition());
+        lock (m_events)
+            Assert.Equal(2, m_paintings);
         viewModel.Dispose();
     }
 

@@ -1,8 +1,9 @@
 // Stand-in for the native slideshow engine: the slideshow model (its config at offset 0, whose
 // first int is the transition style), the settings kept in "slideshow.ini" in the data folder
 // (the MOVIEEDITOR_DATA environment variable, or MovieEditor in the local application data
-// folder), and the engine that shows one picture of the timeline for the set duration and reports
-// each start and end through the SlideshowEngineDelegate. Nothing is drawn.
+// folder), and the engine that shows one item of the timeline (a picture for the set duration, a
+// movie for its own length) and reports each start, the end of its transition (as ePaintingUpdated)
+// and its end through the SlideshowEngineDelegate. Nothing is drawn.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -27,6 +28,8 @@ internal sealed class SlideshowEngineState
     public SlideshowEngineDelegate Notify;
     public IntPtr RenderWindow;
     public Timer Timer;
+    public Timer TransitionTimer;
+    public bool InTransition;
     public bool Playing;
     public bool Suspended;
     public bool Mute;
@@ -204,12 +207,12 @@ internal unsafe partial class Module1
         model.Timeline.Clear();
     }
 
-    /// <summary>The show: the pictures, and the movies when they are played; false when it is empty.</summary>
+    /// <summary>The show: the pictures that are there, and the movies when they are played; false when it is empty.</summary>
     internal static bool MakeTimeline(CNorbelioSlideshowModel* pModel)
     {
         SlideshowModelState model = SlideshowModel(pModel);
         model.Timeline.Clear();
-        model.Timeline.AddRange(model.Pictures);
+        model.Timeline.AddRange(model.Pictures.FindAll(File.Exists));
         if (GetSlideshowSettingInt(pModel, "playMovie", 0) != 0)
             model.Timeline.AddRange(model.Movies);
         model.CurrentIndex = 0;
@@ -242,9 +245,11 @@ internal unsafe partial class Module1
         return DateTime.UtcNow - SlideshowModel(pModel).ShowStart >= SlideshowMaxTime;
     }
 
+    /// <summary>The config has movies, they are left out, and no picture is left to show.</summary>
     internal static bool IsShowIncludeMovieWarning(CNorbelioSlideshowModel* pModel)
     {
-        return SlideshowModel(pModel).Movies.Count > 0 && GetSlideshowSettingInt(pModel, "playMovie", 0) == 0;
+        SlideshowModelState model = SlideshowModel(pModel);
+        return model.Movies.Count > 0 && GetSlideshowSettingInt(pModel, "playMovie", 0) == 0 && !model.Pictures.Exists(File.Exists);
     }
 
     internal static CNorbelioSlideshowEngine* InitializeSlideshowEngine(CNorbelioSlideshowEngine* e)
@@ -277,35 +282,49 @@ internal unsafe partial class Module1
         return SlideshowEngine(e).RenderWindow != IntPtr.Zero;
     }
 
-    private static long PictureDuration(SlideshowEngineState engine)
+    /// <summary>Milliseconds an item is shown: a movie its own length, a picture the set duration.</summary>
+    private static long ItemDuration(SlideshowEngineState engine, string path)
     {
-        return GetSlideshowSettingInt((void*)engine.Model, "duration", 5) * 1000L;
+        MovieInfo movie = SlideshowModel((void*)engine.Model).Movies.Contains(path) ? ReadMovieInfo(path) : null;
+        return (movie != null) ? movie.Duration / TimeSpan.TicksPerMillisecond : GetSlideshowSettingInt((void*)engine.Model, "duration", 5) * 1000L;
     }
 
     /// <summary>The error eSetTimeLine reports for a picture whose file is gone (4098 would be out of resources).</summary>
     internal const int SlideshowErrorFileNotFound = 2;
 
-    /// <summary>Shows the picture at index: its start is reported now and its end after the duration;
-    /// a picture that can't be read is reported as an eSetTimeLine error.</summary>
+    /// <summary>Shows the item at index: its start is reported now, the end of its transition after
+    /// that and its end after its duration; a picture that can't be read is reported as an eSetTimeLine
+    /// error. Not played during a pause, it stays paused for Resume.</summary>
     private static bool PlayPicture(CNorbelioSlideshowEngine* e, int index, bool bPlay)
     {
         SlideshowEngineState engine = SlideshowEngine(e);
         SlideshowModelState model = SlideshowModel((void*)engine.Model);
         if (model == null || index < 0 || index >= model.Timeline.Count)
             return false;
+        bool bSuspended = engine.Suspended && !bPlay;
         Stop(e);
         model.CurrentIndex = index;
-        engine.Suspended = false;
+        engine.Suspended = bSuspended;
         if (!File.Exists(model.Timeline[index]))
         {
             engine.Notify?.Invoke((int)eEngineEvent.eSetTimeLine, SlideshowErrorFileNotFound);
             return true;
         }
         engine.Playing = bPlay;
+        engine.InTransition = bPlay && model.RunTimeTransition != nikonslideshow.eTransitionStyle.kTransitionStandard;
         engine.Notify?.Invoke((int)eEngineEvent.ePlayPictureStart, index);
         engine.Notify?.Invoke((int)eEngineEvent.ePaintingUpdated, index);
+        engine.Remaining = ItemDuration(engine, model.Timeline[index]);
         if (bPlay)
-            StartPictureTimer(engine, PictureDuration(engine));
+            StartPictureTimer(engine, engine.Remaining);
+        if (engine.InTransition)
+        {
+            engine.TransitionTimer = new Timer(state =>
+            {
+                engine.InTransition = false;
+                engine.Notify?.Invoke((int)eEngineEvent.ePaintingUpdated, index);
+            }, null, (long)SlideshowTransitionTime.TotalMilliseconds, Timeout.Infinite);
+        }
         return true;
     }
 
@@ -391,16 +410,17 @@ internal unsafe partial class Module1
         engine.Playing = false;
         engine.Timer?.Dispose();
         engine.Timer = null;
+        engine.TransitionTimer?.Dispose();
+        engine.TransitionTimer = null;
+        engine.InTransition = false;
         return true;
     }
 
-    /// <summary>The first second of a picture is its transition, unless the style is the plain cut.</summary>
+    /// <summary>The first second of a played item is its transition, unless the style is the plain cut.</summary>
     internal static bool IsPlayTransition(CNorbelioSlideshowEngine* e)
     {
         SlideshowEngineState engine = SlideshowEngine(e);
-        SlideshowModelState model = SlideshowModel((void*)engine.Model);
-        return engine.Playing && model != null && model.RunTimeTransition != nikonslideshow.eTransitionStyle.kTransitionStandard
-            && DateTime.UtcNow - engine.PictureStart < SlideshowTransitionTime;
+        return engine.Playing && engine.InTransition;
     }
 
     internal static void SetSlideshowMute(CNorbelioSlideshowEngine* e, bool bMute)

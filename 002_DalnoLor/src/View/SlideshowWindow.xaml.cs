@@ -55,11 +55,17 @@ namespace DalnoLor.View
         }
 
         /// <summary>
-        /// Enables or disables the control bar's buttons.
+        /// Enables or disables the control bar's buttons. Enabled after the end, a new show (a replay in
+        /// this window) has begun: the control bar works and shows again.
         /// </summary>
         public void UpdateState(bool bEnable)
         {
             controlWindow.UpdateState(bEnable);
+            if (bEnable && isEnded)
+            {
+                isEnded = false;
+                RestartTimer();
+            }
         }
 
         /// <summary>
