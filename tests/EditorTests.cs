@@ -80,6 +80,11 @@ public class EditorTests : IDisposable
         Assert.True(temp);
         Assert.Equal(model.MakeCacheFilePath(raw), model.GetMediaPathByGuid(raw));
         Assert.Single(model.GetStoryBoardGuidList());
+
+        // The engine has no HEVC decoder.
+        Assert.True(model.CanDecode(m_folder.Movie("h264.mp4", 1, 640, 480, 30)));
+        Assert.False(model.CanDecode(m_folder.Movie("hevc.mov", 1, 640, 480, 30, "hvc1")));
+        Assert.False(model.CanDecode(m_folder.File("p.hif")));
     }
 
     [Fact]

@@ -109,11 +109,13 @@ public class ExportTests : IDisposable
         Assert.Equal(new[] { gone }, model.GetMissingFileInConfigList());
         model.ClearMissingFileInConfigList();
 
-        Assert.True(model.QuickConvertFile(outFolder, "", false));
+        // Quick convert is given the name without an extension; each copy keeps its source's.
+        Assert.True(model.QuickConvertFile(outFolder, "VIDEO_0101", false));
         Assert.Equal(2, model.GetPlayTimeListCount());
-        WaitForFile(Path.Combine(outFolder, "two.mov"));
-        Assert.Equal(File.ReadAllBytes(m2), File.ReadAllBytes(Path.Combine(outFolder, "two.mov")));
-        Assert.False(File.Exists(Path.Combine(outFolder, "three.avi")));
+        WaitForFile(Path.Combine(outFolder, "VIDEO_0101_2.mov"));
+        Assert.Equal(File.ReadAllBytes(m2), File.ReadAllBytes(Path.Combine(outFolder, "VIDEO_0101_2.mov")));
+        Assert.True(File.Exists(Path.Combine(outFolder, "VIDEO_0101.mp4")));
+        Assert.Equal(2, Directory.GetFiles(outFolder).Length);
 
         Assert.True(model.DetailConvertFile(outFolder, "clip.mov", eExportFormatType.eFormatMOV, eExportCodecType.eH264, eExportCodecType.ePCM, 640, 480, 30, 1000000, 2, 48000, 16, false));
         WaitForFile(Path.Combine(outFolder, "clip_2.mov"));

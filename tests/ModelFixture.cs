@@ -32,8 +32,8 @@ public sealed class ModelFolder : IDisposable
         return path;
     }
 
-    /// <summary>An MP4 holding only the boxes that give its length, frame size and frame rate.</summary>
-    public string Movie(string name, int seconds, int width, int height, int fps)
+    /// <summary>An MP4 holding only the boxes that give its length, frame size, frame rate and video codec.</summary>
+    public string Movie(string name, int seconds, int width, int height, int fps, string codec = "avc1")
     {
         Func<string, byte[][], byte[]> box = (type, parts) =>
         {
@@ -45,7 +45,8 @@ public sealed class ModelFolder : IDisposable
         byte[] mdhd = box("mdhd", new[] { new byte[12], BigEndian(fps * 100), BigEndian(seconds * fps * 100), new byte[4] });
         byte[] hdlr = box("hdlr", new[] { new byte[8], System.Text.Encoding.ASCII.GetBytes("vide"), new byte[13] });
         byte[] stts = box("stts", new[] { new byte[4], BigEndian(1), BigEndian(seconds * fps), BigEndian(100) });
-        byte[] trak = box("trak", new[] { tkhd, box("mdia", new[] { mdhd, hdlr, box("minf", new[] { box("stbl", new[] { stts }) }) }) });
+        byte[] stsd = box("stsd", new[] { new byte[4], BigEndian(1), box(codec, new[] { new byte[8] }) });
+        byte[] trak = box("trak", new[] { tkhd, box("mdia", new[] { mdhd, hdlr, box("minf", new[] { box("stbl", new[] { stsd, stts }) }) }) });
         string path = Path.Combine(Folder, name);
         System.IO.File.WriteAllBytes(path, box("ftyp", new[] { System.Text.Encoding.ASCII.GetBytes("isom") }).Concat(box("moov", new[] { mvhd, trak })).ToArray());
         return path;

@@ -1,6 +1,7 @@
 // Stand-in for the native engine's media reader. Frames are not decoded: a movie's length,
-// frame size and frame rate are read from its MP4/MOV boxes (mvhd, tkhd, mdhd, hdlr, stts);
-// a file without them is not a supported movie. Image thumbnails are scaled with System.Drawing;
+// frame size, frame rate and whether its video is HEVC are read from its MP4/MOV boxes (mvhd,
+// tkhd, mdhd, hdlr, stts, stsd); a file without them is not a supported movie. There is no HEVC
+// decoder: an HEVC movie and a .hif picture can't be decoded. Image thumbnails are scaled with System.Drawing;
 // a movie's thumbnail frames are blank. Thumbnail buffers are 32-bit BGRA and live until
 // FreeThumbnailBuffers.
 using System;
@@ -17,6 +18,7 @@ internal sealed class MovieInfo
     public double FrameRate;
     public int Width;
     public int Height;
+    public bool Hevc;
 }
 
 internal unsafe partial class Module1
@@ -104,6 +106,14 @@ internal unsafe partial class Module1
                 s_lastMediaTimescale = ReadUInt32BE(reader);
                 break;
             }
+            case "stsd":
+                if (bVideoTrack)
+                {
+                    reader.ReadBytes(12);
+                    string format = Encoding.ASCII.GetString(reader.ReadBytes(4));
+                    info.Hevc = (format == "hvc1") || (format == "hev1");
+                }
+                break;
             case "stts":
                 if (bVideoTrack)
                 {
@@ -135,6 +145,21 @@ internal unsafe partial class Module1
         string text = Encoding.ASCII.GetString(body);
         int hdlr = text.IndexOf("hdlr", StringComparison.Ordinal);
         return hdlr >= 0 && hdlr + 16 <= text.Length && text.Substring(hdlr + 12, 4) == "vide";
+    }
+
+    /// <summary>Whether the file is HEVC-coded: a .hif picture, or a movie whose video sample entry is hvc1 or hev1.</summary>
+    internal static bool IsHevcCoded(string strPath)
+    {
+        if (string.Equals(Path.GetExtension(strPath), ".hif", StringComparison.OrdinalIgnoreCase))
+            return true;
+        MovieInfo info = ReadMovieInfo(strPath);
+        return info != null && info.Hevc;
+    }
+
+    /// <summary>The engine stand-in has no HEVC decoder.</summary>
+    internal static bool HasHevcDecoder()
+    {
+        return false;
     }
 
     /// <summary>A picture's width and height from its header; empty when it can't be read.</summary>

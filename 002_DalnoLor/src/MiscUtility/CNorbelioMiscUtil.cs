@@ -75,11 +75,12 @@ namespace DalnoLor.MiscUtility
 
         /// <summary>
         /// Whether the file can be taken: a movie the engine can read, or an existing image. ok tells
-        /// whether its codec is available; tone is its dynamic range (SDR for what the engine reads).
+        /// whether the engine can decode it (its codec is available); tone is its dynamic range (SDR:
+        /// nothing that tells otherwise is read).
         /// </summary>
         public static unsafe bool ValidateMovieOrImagePath(bool isMovie, string path, bool* ok, eToneMode* tone)
         {
-            *ok = true;
+            *ok = App.GetAbsoluteModel().CanDecode(path);
             *tone = eToneMode.kSDR;
             if (isMovie)
             {

@@ -149,7 +149,9 @@ namespace moviecreatormodel
                 uint error = 0;
                 for (int i = 0; (i < movies.Count) && (error == 0); i++)
                 {
-                    error = Module1.CopyOutputFile(movies[i].Key, ConvertedFilePath(strFolder, strName, movies[i].Key, i, Path.GetExtension(movies[i].Key)));
+                    // The name given has no extension: each copy keeps its source's.
+                    string ext = Path.GetExtension(movies[i].Key);
+                    error = Module1.CopyOutputFile(movies[i].Key, ConvertedFilePath(strFolder, String.IsNullOrEmpty(strName) ? strName : strName + ext, movies[i].Key, i, ext));
                 }
                 return error;
             });

@@ -125,6 +125,14 @@ namespace moviecreatormodel
             return (info == null) ? 0 : (int)Math.Round(info.FrameRate);
         }
 
+        /// <summary>
+        /// Whether the engine can decode the file: an HEVC-coded one needs the HEVC decoder.
+        /// </summary>
+        public bool CanDecode(string strPath)
+        {
+            return this.m_bHevcDecodeFileiExist || !Module1.IsHevcCoded(strPath);
+        }
+
         private unsafe void ReleaseTextObjects()
         {
             Module1.delete(this.m_pobjTextOrg, 16ul);

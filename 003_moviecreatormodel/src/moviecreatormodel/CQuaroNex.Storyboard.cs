@@ -45,6 +45,7 @@ namespace moviecreatormodel
             this.m_pobjMgrForExport = Module1.CreateObjectManager();
             this.m_pTimelineObject = Module1.CreateTimelineObject();
             this.m_pPreviewObject = (CNorbelioPreviewObject*)Module1.CreateTimelineObject();
+            this.m_bHevcDecodeFileiExist = Module1.HasHevcDecoder();
             if (!String.IsNullOrEmpty(strConfigFilePath))
             {
                 this.m_pConfig = Module1.ReadConfigFile(strConfigFilePath);
