@@ -322,7 +322,8 @@ internal unsafe partial class Module1
             engine.TransitionTimer = new Timer(state =>
             {
                 engine.InTransition = false;
-                engine.Notify?.Invoke((int)eEngineEvent.ePaintingUpdated, index);
+                if (engine.Playing)
+                    engine.Notify?.Invoke((int)eEngineEvent.ePaintingUpdated, index);
             }, null, (long)SlideshowTransitionTime.TotalMilliseconds, Timeout.Infinite);
         }
         return true;
