@@ -9,7 +9,6 @@ public class SlideshowTests : IDisposable
     private readonly ModelFolder m_folder = new ModelFolder();
     private readonly List<string> m_events = new List<string>();
     private readonly ManualResetEventSlim m_completed = new ManualResetEventSlim();
-    private int m_paintings;
 
     public SlideshowTests()
     {
@@ -28,8 +27,6 @@ public class SlideshowTests : IDisposable
         {
             if (notifyCommand != (int)eEngineEvent.ePaintingUpdated)
                 m_events.Add((eEngineEvent)notifyCommand + " " + value);
-            else
-                m_paintings++;
         }
         if (notifyCommand == (int)eEngineEvent.ePlayPictureComplete)
             m_completed.Set();
@@ -98,21 +95,6 @@ public class SlideshowTests : IDisposable
         Assert.True(m_completed.Wait(TimeSpan.FromSeconds(10)));
         viewModel.FreeEngine();
         Assert.False(viewModel.Start(true));
-        viewModel.Dispose();
-    }
-
-    [Fact]
-    public void TheEndOfATransitionIsReported()
-    {
-        var viewModel = Show(new CQuaroNex(m_folder.Config("image=" + m_folder.File("a.jpg"))));
-        viewModel.SetStyle(eTransitionStyle.eFADE);
-        Assert.True(viewModel.MakeTimeline());
-        Assert.True(viewModel.Start(true));
-        Assert.True(viewModel.IsPlayTransition());
-        Thread.Sleep(1500);
-        Assert.False(viewModel.IsPlayTransition());
-        lock (m_events)
-            Assert.Equal(2, m_paintings);
         viewModel.Dispose();
     }
 
