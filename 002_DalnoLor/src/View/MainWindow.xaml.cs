@@ -39,8 +39,8 @@ namespace DalnoLor.View
 
         /// <summary>
         /// The user's style change also takes the playback time of the style's kind (time-lapse or not)
-        /// and lays the timeline out again, by giving the playback-time combo its index anew. A style the
-        /// model already has (a restore showing it) changes nothing more.
+        /// and lays the timeline out again once, by giving the playback-time combo its index anew. A style
+        /// the model already has (a restore showing it) changes nothing more.
         /// </summary>
         private void cmbbStyle_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
@@ -49,7 +49,10 @@ namespace DalnoLor.View
             if (byUser)
             {
                 int index = ViewModel.IndexOfNormalPlaybackCombo;
+                bool oldAllowUpdate = ViewModel.AllowUpdateTimeline;
+                ViewModel.AllowUpdateTimeline = false;
                 ViewModel.IndexOfNormalPlaybackCombo = -1;
+                ViewModel.AllowUpdateTimeline = oldAllowUpdate;
                 ViewModel.IndexOfNormalPlaybackCombo = index;
             }
         }
