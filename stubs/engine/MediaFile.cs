@@ -1,9 +1,9 @@
 // Stand-in for the native engine's media reader. Frames are not decoded: a movie's length,
 // frame size, frame rate and whether its video is HEVC are read from its MP4/MOV boxes (mvhd,
 // tkhd, mdhd, hdlr, stts, stsd); a file without them is not a supported movie. There is no HEVC
-// decoder: an HEVC movie and a .hif picture can't be decoded. Image thumbnails are scaled with System.Drawing;
-// a movie's thumbnail frames are blank. Thumbnail buffers are 32-bit BGRA and live until
-// FreeThumbnailBuffers.
+// decoder: an HEVC movie and a .hif picture can't be decoded. Image thumbnails are scaled with
+// System.Drawing; a movie's thumbnail frames are blank. Thumbnail buffers are 32-bit BGRA and live
+// until FreeThumbnailBuffers.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
