@@ -584,11 +584,13 @@ namespace moviecreatormodel
                 }
                 if (!this.LoadStoryBoard(ptr, errFiles))
                 {
+                    Module1.ReleaseRecord(this.m_pRecordManager, ptr);
                     bool result = false;
                     return result;
                 }
                 if (!this.LoadPresentation(ptr, listBGM))
                 {
+                    Module1.ReleaseRecord(this.m_pRecordManager, ptr);
                     bool result = false;
                     return result;
                 }
