@@ -36,6 +36,7 @@ namespace DalnoLor.CustomControl
                     {
                         (dp as PathTextBlock).ResizePathText = true;
                         (dp as PathTextBlock).ToolTip        = e.NewValue;
+                        (dp as PathTextBlock).ShowTruncatedPath((dp as PathTextBlock).ActualWidth, false);
                         (dp as PathTextBlock).InvalidateVisual();
                     }
                 )
@@ -47,8 +48,8 @@ namespace DalnoLor.CustomControl
             get { return (string)this.GetValue(PathTextProperty); }
 
             set { SetValue(PathTextProperty, value);
-                // Bindings set the property without going through this setter. They rely on the
-                // change callback and the next size change instead.
+                // Bindings set the property without going through this setter; the change
+                // callback fits their text to the current width.
                 ShowTruncatedPath(ActualWidth, false); }
         }
 

@@ -330,6 +330,9 @@ namespace DalnoLor.View
         private void RestoreExportSetting()
         {
             //前回選択したものに
+            // The stored index is shared by the export types; past this type's shorter list, the
+            // first style is taken.
+            if (App.StoredExportStyleIndex >= cmbbExportStyle.Items.Count) { App.StoredExportStyleIndex = 0; }
             ((ComboBoxItem)cmbbExportStyle.Items[App.StoredExportStyleIndex]).IsSelected = true;
             // Selecting the style item fires cmbbExportStyle_SelectionChanged, which fills the
             // format and size combos. Selecting a size then fills the frame-rate combo. The style
@@ -558,6 +561,8 @@ namespace DalnoLor.View
                 {
                     this.cmbbSize.Items.Add(item);
                 }
+                // 640 x 424 (index 4) is only in the Create list: elsewhere the last size stands for it.
+                if (App.StoredExportSizeIndex >= this.cmbbSize.Items.Count) { App.StoredExportSizeIndex = this.cmbbSize.Items.Count - 1; }
                 ((ComboBoxItem)this.cmbbSize.Items[App.StoredExportSizeIndex]).IsSelected = true;
 
                 // UI設定

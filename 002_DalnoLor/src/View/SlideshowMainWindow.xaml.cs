@@ -649,8 +649,10 @@ namespace DalnoLor.View
       WindowInteropHelper interopHelper = new WindowInteropHelper(this);
 
       // Graphicsで物理ピクセル数を取得できる
-      System.Drawing.Graphics sysGraph = System.Drawing.Graphics.FromHwnd(interopHelper.Handle);
-      return (double)96 / (double)sysGraph.DpiX;
+      using (System.Drawing.Graphics sysGraph = System.Drawing.Graphics.FromHwnd(interopHelper.Handle))
+      {
+        return (double)96 / (double)sysGraph.DpiX;
+      }
     }
     #endregion // 専用の定義
 

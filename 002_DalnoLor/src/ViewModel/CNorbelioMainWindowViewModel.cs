@@ -491,8 +491,11 @@ namespace DalnoLor.ViewModel
             if (result == true)
             {
                 int nSelected = cDialog.selectedIndex();
-                if (nSelected == -1) 
+                if (nSelected == -1)
+                {
+                    this.MyView.EnableWindow();
                     return;
+                }
 
                 bool bSavePreviousData = false;
                 if (this.IsExistStoryboard)
@@ -2004,6 +2007,7 @@ namespace DalnoLor.ViewModel
             SetSeek(SupendedPos);
             if (this.IsNeedAutoReplay)
                 this.Play();
+            this.IsNeedAutoReplay = false;
         }
 
         // ダイアログから戻ったときにここを呼ぶ
@@ -2401,7 +2405,9 @@ namespace DalnoLor.ViewModel
             string regLocalAppDateKey = @"Local AppData";
 
             // This throws if the Shell Folders key or its "Local AppData" value is missing.
-            string LocalAppDateSubPath = Registry.CurrentUser.OpenSubKey(regLocalAppDateSubPath).GetValue(regLocalAppDateKey).ToString();
+            RegistryKey shellFoldersKey = Registry.CurrentUser.OpenSubKey(regLocalAppDateSubPath);
+            string LocalAppDateSubPath = shellFoldersKey.GetValue(regLocalAppDateKey).ToString();
+            shellFoldersKey.Close();
            
             string productName = System.Windows.Forms.Application.ProductName;
             string historyPath = Path.Combine(LocalAppDateSubPath, "Bellerio", productName, "history");
@@ -2537,7 +2543,7 @@ namespace DalnoLor.ViewModel
 
             // 通常再生時間/BGM再生時間の復帰
             this.IsCheckedNormalPlay = true;
-            bool isCheckedAdjustBgmPlay = this._IsCheckedAdjustBgmPlay;
+            bool isCheckedAdjustBgmPlay = false;
             int orgIndexOfNormalPlaybackCombo = this._IndexOfNormalPlaybackCombo;
 
             switch (curSetting)

@@ -143,7 +143,11 @@ namespace DalnoLor.ViewModel
 		public virtual bool ShowDialog(string titleID, string messageID, System.Drawing.Icon icon)
 		{
 			// アイコンをImageSourceにして、バインディングに登録
-			IntPtr iconHandle = icon.ToBitmap().GetHbitmap();
+			IntPtr iconHandle;
+			using (System.Drawing.Bitmap iconBitmap = icon.ToBitmap())
+			{
+				iconHandle = iconBitmap.GetHbitmap();
+			}
 			ImageSource img = Imaging.CreateBitmapSourceFromHBitmap
 											(iconHandle,
 											IntPtr.Zero,

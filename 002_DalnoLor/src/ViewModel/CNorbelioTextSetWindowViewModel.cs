@@ -164,10 +164,10 @@ namespace DalnoLor.ViewModel
                     {
                         // 0xDB40 is a high surrogate. It and the next char are removed together,
                         // and i is not advanced, so a following pair is checked too. A lone 0xDB40
-                        // as the last char still removes two, which throws.
+                        // as the last char is removed alone.
                         if(value[i] == 0xDB40)
                         {
-                            value=value.Remove(i, 2);
+                            value=value.Remove(i, Math.Min(2, value.Length - i));
                         }
                         else
                         {

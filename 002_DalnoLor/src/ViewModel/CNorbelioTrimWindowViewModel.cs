@@ -403,6 +403,8 @@ namespace DalnoLor.ViewModel
 			// method is unsafe.
 			Model.GetObjectInOutPos(TargetObjectGuid, &tInPos, &tOutPos);
 
+			// Out is known before In is set, so the In/Out span is never negative.
+			_OutPosValue = tOutPos;
 			//在位置設定
 			InPosValue = tInPos;
 			//作位置設定
