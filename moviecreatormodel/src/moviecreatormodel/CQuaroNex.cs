@@ -124,8 +124,7 @@ namespace moviecreatormodel
         /// </summary>
         public int GetStoryBoardIndexByGuid(System.Guid guid)
         {
-            int num = this.m_storyBoardGuidList.IndexOf(guid);
-            return num;
+            return this.m_storyBoardGuidList.IndexOf(guid);
         }
         
         /// <summary>
@@ -136,8 +135,8 @@ namespace moviecreatormodel
         public unsafe void MoveStoryboardObject(int fromIndex, int toIndex)
         {
             System.Guid guid;
-            int num = Module1.GetStoryBoardObjectCount(this.m_pobjMgr) - 1;
-            Module1.RemoveStoryBoardObjectAt(this.m_pobjMgr, num);
+            int tailIndex = Module1.GetStoryBoardObjectCount(this.m_pobjMgr) - 1;
+            Module1.RemoveStoryBoardObjectAt(this.m_pobjMgr, tailIndex);
             Module1.MoveStoryBoardObject(this.m_pobjMgr, fromIndex, toIndex);
             this.AddColorBoxToTailInternal(this.m_pobjMgr);
             this.ResetAllObjectTransition();
@@ -159,33 +158,33 @@ namespace moviecreatormodel
         
         public unsafe eObjMngResultCode CopyStoryboardObject(int fromIndex, int toIndex, System.Guid newGuid)
         {
-            int num;
+            int copyResult;
             // The tail object is removed and then always added back, even when the copy fails.
             // That keeps the manager's layout the same whatever the result.
-            int num2 = Module1.GetStoryBoardObjectCount(this.m_pobjMgr) - 1;
-            Module1.RemoveStoryBoardObjectAt(this.m_pobjMgr, num2);
-            num = Module1.CopyStoryBoardObject(this.m_pobjMgr, fromIndex, toIndex);
+            int tailIndex = Module1.GetStoryBoardObjectCount(this.m_pobjMgr) - 1;
+            Module1.RemoveStoryBoardObjectAt(this.m_pobjMgr, tailIndex);
+            copyResult = Module1.CopyStoryBoardObject(this.m_pobjMgr, fromIndex, toIndex);
             this.AddColorBoxToTailInternal(this.m_pobjMgr);
             // Only a result of 0 inserts newGuid and resets transitions. Any other code leaves the
             // guid list unchanged and is returned cast to eObjMngResultCode.
-            if ((num == 0))
+            if ((copyResult == 0))
             {
                 this.ResetAllObjectTransition();
                 this.m_storyBoardGuidList.Insert(toIndex, newGuid);
             }
-            return ((eObjMngResultCode)(num));
+            return ((eObjMngResultCode)(copyResult));
         }
         
         public unsafe bool DeleteStoryBoardObject(System.Guid targetGuid)
         {
-            int num;
+            int index;
             bool result = false;
             // A guid that is not in the list gives -1, so nothing is removed and the result is
             // false.
-            num = this.m_storyBoardGuidList.IndexOf(targetGuid);
-            if ((num >= 0))
+            index = this.m_storyBoardGuidList.IndexOf(targetGuid);
+            if ((index >= 0))
             {
-                Module1.RemoveStoryBoardObjectAt(this.m_pobjMgr, num);
+                Module1.RemoveStoryBoardObjectAt(this.m_pobjMgr, index);
                 this.m_storyBoardGuidList.Remove(targetGuid);
                 this.ResetAllObjectTransition();
                 result = true;
@@ -195,17 +194,17 @@ namespace moviecreatormodel
         
         public unsafe bool DeleteStoryBoardObjects(System.Collections.Generic.List<System.Guid> targetGuidList)
         {
-            int num;
+            int index;
             bool result = false;
             // The index is looked up again for each guid because every removal shifts later native
             // and list indexes down. Unknown guids are skipped. Transitions are reset once after
             // the loop, even for an empty list, which returns false.
             foreach (System.Guid guid in targetGuidList)
             {
-                num = this.m_storyBoardGuidList.IndexOf(guid);
-                if ((num >= 0))
+                index = this.m_storyBoardGuidList.IndexOf(guid);
+                if ((index >= 0))
                 {
-                    Module1.RemoveStoryBoardObjectAt(this.m_pobjMgr, num);
+                    Module1.RemoveStoryBoardObjectAt(this.m_pobjMgr, index);
                     this.m_storyBoardGuidList.Remove(guid);
                     result = true;
                 }
@@ -216,19 +215,17 @@ namespace moviecreatormodel
         
         public unsafe void GetExistingTextInfo(ref CTextInfo textInfoOut)
         {
-            CNorbelioTextObject* ptr = this.m_pobjTextOrg;
-            if ((ptr != null))
+            if ((this.m_pobjTextOrg != null))
             {
-                this.GetTextInfoFromTextObject(ptr, ref textInfoOut);
+                this.GetTextInfoFromTextObject(this.m_pobjTextOrg, ref textInfoOut);
             }
         }
         
         public unsafe void GetNewTextInfo(ref CTextInfo textInfoOut)
         {
-            CNorbelioTextObject* ptr = this.m_pobjTextNew;
-            if ((ptr != null))
+            if ((this.m_pobjTextNew != null))
             {
-                this.GetTextInfoFromTextObject(ptr, ref textInfoOut);
+                this.GetTextInfoFromTextObject(this.m_pobjTextNew, ref textInfoOut);
             }
         }
         
@@ -245,8 +242,7 @@ namespace moviecreatormodel
         
         public unsafe void GetObjectInOutPos(System.Guid guid, long* nInPos, long* nOutPos)
         {
-            CNorbelioStoryBoardObject* storyBoardObjectByGuid = this.GetStoryBoardObjectByGuid(guid);
-            this.GetObjectInOutPosInternal(storyBoardObjectByGuid, nInPos, nOutPos);
+            this.GetObjectInOutPosInternal(this.GetStoryBoardObjectByGuid(guid), nInPos, nOutPos);
         }
         
         /// <summary>
@@ -256,18 +252,7 @@ namespace moviecreatormodel
         /// </summary>
         public bool IsContainsPathLengthTooLong(string strMoviePath)
         {
-            bool flag = false;
-            bool result;
-            if ((250 >= System.Text.Encoding.GetEncoding("UTF-8").GetByteCount(strMoviePath)))
-            {
-                result = flag;
-            }
-            else
-            {
-                result = true;
-            }
-            flag = result;
-            return flag;
+            return (250 < System.Text.Encoding.GetEncoding("UTF-8").GetByteCount(strMoviePath));
         }
         
         public unsafe void TransitionChange(eTransitionStyle CurrentStyle)
@@ -276,8 +261,7 @@ namespace moviecreatormodel
             // m_eTransitionStyle. Timelapse mode is on only for kTimelapse.
             this.m_eTransitionStyle = CurrentStyle;
             this.ResetAllObjectTransition();
-            byte num = ((byte)((eTransitionStyle.kTimelapse == CurrentStyle) ? 1 : 0));
-            Module1.SetTimelapseMode(this.m_pobjMgr, (((byte)(num)) != 0));
+            Module1.SetTimelapseMode(this.m_pobjMgr, (eTransitionStyle.kTimelapse == CurrentStyle));
         }
         
         public unsafe void TimelapseImageDurationChange(int unDuration)
@@ -286,21 +270,15 @@ namespace moviecreatormodel
         }
         
         /// <summary>
-        /// Any target other than kTimeline gives the preview object. The timeline pointer type is
-        /// used only so that one variable holds either.
+        /// Any target other than kTimeline gives the preview object.
         /// </summary>
         public unsafe CNorbelioElementObject* GetTargetElement(eTargetObject target)
         {
-            CNorbelioTimelineObject* ptr;
             if ((target == eTargetObject.kTimeline))
             {
-                ptr = this.m_pTimelineObject;
+                return ((CNorbelioElementObject*)(this.m_pTimelineObject));
             }
-            else
-            {
-                ptr = ((CNorbelioTimelineObject*)(this.m_pPreviewObject));
-            }
-            return ((CNorbelioElementObject*)(ptr));
+            return ((CNorbelioElementObject*)(this.m_pPreviewObject));
         }
         
         /// <summary>
@@ -312,11 +290,11 @@ namespace moviecreatormodel
         public int GetPlayingStoryboardIndex(long iCurrentPos)
         {
             int result = (this.m_iPlayTimeList.Count - 1);
-            for (int num = 0; num < this.m_iPlayTimeList.Count; num++)
+            for (int index = 0; index < this.m_iPlayTimeList.Count; index++)
             {
-                if ((iCurrentPos < this.m_iPlayTimeList[num]))
+                if ((iCurrentPos < this.m_iPlayTimeList[index]))
                 {
-                    result = num;
+                    result = index;
                     break;
                 }
             }
@@ -325,8 +303,7 @@ namespace moviecreatormodel
         
         public int GetPlayTimeListCount()
         {
-            int count = this.m_iPlayTimeList.Count;
-            return count;
+            return this.m_iPlayTimeList.Count;
         }
         
         /// <summary>
@@ -336,22 +313,22 @@ namespace moviecreatormodel
         /// </summary>
         public bool SeekToStoryboardHeadPosition(int targetIndex)
         {
-            long x;
+            long headPosition;
             bool result = false;
             if (((targetIndex >= 0) 
                         && (targetIndex < this.m_iPlayTimeList.Count)))
             {
                 if ((0 == targetIndex))
                 {
-                    x = 0;
+                    headPosition = 0;
                 }
                 else
                 {
-                    x = this.m_iPlayTimeList[(targetIndex - 1)];
+                    headPosition = this.m_iPlayTimeList[(targetIndex - 1)];
                 }
-                if ((x < this.GetDuration(eTargetObject.kTimeline)))
+                if ((headPosition < this.GetDuration(eTargetObject.kTimeline)))
                 {
-                    this.SetSeek(eTargetObject.kTimeline, x);
+                    this.SetSeek(eTargetObject.kTimeline, headPosition);
                     result = true;
                 }
             }
@@ -360,8 +337,7 @@ namespace moviecreatormodel
         
         public unsafe bool ExistsImageMedia()
         {
-            bool result = Module1.ExistsImageMedia(this.m_pobjMgr);
-            return result;
+            return Module1.ExistsImageMedia(this.m_pobjMgr);
         }
         
         public void SetSampleMusicFilePathList(System.Collections.Generic.List<string> SampleBGMPathList)
@@ -396,14 +372,12 @@ namespace moviecreatormodel
         
         public unsafe eMovieSize GetSuitableMovieSize(eMovieSize canditateMovieSize)
         {
-            eNorbelioStdCreateMovieSizeIndex num = Module1.GetSuitableMovieSize(this.m_pobjMgr, ((eNorbelioStdCreateMovieSizeIndex)(canditateMovieSize)));
-            return ((eMovieSize)(num));
+            return ((eMovieSize)(Module1.GetSuitableMovieSize(this.m_pobjMgr, ((eNorbelioStdCreateMovieSizeIndex)(canditateMovieSize)))));
         }
         
         public unsafe int GetSuitableFrameRate(bool bAcceptHighRate)
         {
-            int result = Module1.GetSuitableFrameRate(this.m_pobjMgr, bAcceptHighRate);
-            return result;
+            return Module1.GetSuitableFrameRate(this.m_pobjMgr, bAcceptHighRate);
         }
         
         public void SetWholeVolume(bool bVolumeOn)
@@ -422,9 +396,8 @@ namespace moviecreatormodel
         /// </summary>
         public string MakeCacheFilePath(System.Guid guid)
         {
-            string result = (System.IO.Path.GetTempPath() 
+            return (System.IO.Path.GetTempPath() 
                         + (guid.ToString() + ".JPG"));
-            return result;
         }
         
         /// <summary>
@@ -433,14 +406,9 @@ namespace moviecreatormodel
         /// </summary>
         public string GetSidecarFilePath(string strSrcFilePath)
         {
-            string fileName;
-            string ext;
-            string folder = "NKSC_PARAM";
-            ext = "nksc";
-            fileName = System.IO.Path.GetFileName(strSrcFilePath);
-            string result = (System.IO.Path.Combine(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(strSrcFilePath), folder), fileName) 
-                        + ("." + ext));
-            return result;
+            string fileName = System.IO.Path.GetFileName(strSrcFilePath);
+            return (System.IO.Path.Combine(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(strSrcFilePath), "NKSC_PARAM"), fileName) 
+                        + ".nksc");
         }
         
         public System.Collections.Generic.List<string> GetRestoredOrgFilePathList()
@@ -481,22 +449,18 @@ namespace moviecreatormodel
         public unsafe int GetMovieCountFromConfig()
         {
             // A missing config gives 0 instead of failing.
-            CNorbelioConfigFile* ptr = this.m_pConfig;
-            if ((ptr != null))
+            if ((this.m_pConfig != null))
             {
-                int result = ((int)(Module1.GetMovieCount(ptr)));
-                return result;
+                return ((int)(Module1.GetMovieCount(this.m_pConfig)));
             }
             return 0;
         }
         
         public unsafe int GetImageCountFromConfig()
         {
-            CNorbelioConfigFile* ptr = this.m_pConfig;
-            if ((ptr != null))
+            if ((this.m_pConfig != null))
             {
-                int result = ((int)(Module1.GetImageCount(ptr)));
-                return result;
+                return ((int)(Module1.GetImageCount(this.m_pConfig)));
             }
             return 0;
         }
@@ -519,13 +483,13 @@ namespace moviecreatormodel
         {
             // TimeSettingChange runs even when setup fails, but transitions are reset only on
             // success.
-            bool flag = this.SetupTimelineFromConfig(this.m_pobjMgr, bAdditional, true, true, false, bSourceCountIsOver, orgFilePathList);
+            bool bSucceeded = this.SetupTimelineFromConfig(this.m_pobjMgr, bAdditional, true, true, false, bSourceCountIsOver, orgFilePathList);
             this.TimeSettingChange(this.m_eTimeSetting, null);
-            if (flag)
+            if (bSucceeded)
             {
                 this.ResetAllObjectTransition();
             }
-            return flag;
+            return bSucceeded;
         }
         
         public bool ExecuteSlideShow()
@@ -539,13 +503,13 @@ namespace moviecreatormodel
             {
                 // The count is read once, and index 0 is removed that many times, because each
                 // removal shifts the rest down. The same applies to the sub objects below.
-                int num3 = Module1.GetStoryBoardObjectCount(pMng);
-                for (int i = 0; i < num3; i++)
+                int storyBoardObjectCount = Module1.GetStoryBoardObjectCount(pMng);
+                for (int i = 0; i < storyBoardObjectCount; i++)
                 {
                     Module1.RemoveStoryBoardObjectAt(pMng, 0);
                 }
-                int num4 = Module1.GetSubObjectCount(pMng);
-                for (int i = 0; i < num4; i++)
+                int subObjectCount = Module1.GetSubObjectCount(pMng);
+                for (int i = 0; i < subObjectCount; i++)
                 {
                     Module1.RemoveSubObjectAt(pMng, 0);
                 }
@@ -577,26 +541,23 @@ namespace moviecreatormodel
             if (((index >= 0) 
                         && (errFiles != null)))
             {
-                CNorbelioRecordRoot* ptr = Module1.GetRecordAt(this.m_pRecordManager, index);
-                if ((ptr == null))
+                CNorbelioRecordRoot* pRecord = Module1.GetRecordAt(this.m_pRecordManager, index);
+                if ((pRecord == null))
                 {
                     return false;
                 }
-                if (!this.LoadStoryBoard(ptr, errFiles))
+                if (!this.LoadStoryBoard(pRecord, errFiles))
                 {
-                    Module1.ReleaseRecord(this.m_pRecordManager, ptr);
-                    bool result = false;
-                    return result;
+                    Module1.ReleaseRecord(this.m_pRecordManager, pRecord);
+                    return false;
                 }
-                if (!this.LoadPresentation(ptr, listBGM))
+                if (!this.LoadPresentation(pRecord, listBGM))
                 {
-                    Module1.ReleaseRecord(this.m_pRecordManager, ptr);
-                    bool result = false;
-                    return result;
+                    Module1.ReleaseRecord(this.m_pRecordManager, pRecord);
+                    return false;
                 }
-                Module1.ReleaseRecord(this.m_pRecordManager, ptr);
-                string strEmpty = System.String.Empty;
-                this.m_strOutputFilePath = strEmpty;
+                Module1.ReleaseRecord(this.m_pRecordManager, pRecord);
+                this.m_strOutputFilePath = System.String.Empty;
                 return true;
             }
             return false;
@@ -604,37 +565,31 @@ namespace moviecreatormodel
         
         public unsafe bool CanLockData(int index)
         {
-            CNorbelioRecordManager* ptr = this.m_pRecordManager;
-            if ((ptr == null))
+            if ((this.m_pRecordManager == null))
             {
                 return false;
             }
-            bool result = Module1.CanLockRecordAt(ptr, index);
-            return result;
+            return Module1.CanLockRecordAt(this.m_pRecordManager, index);
         }
         
         public unsafe bool ChangeLockData(int index, bool bLock)
         {
-            CNorbelioRecordManager* ptr = this.m_pRecordManager;
-            if ((ptr == null))
+            if ((this.m_pRecordManager == null))
             {
                 return false;
             }
             // Result codes below 4096 count as success. A null record manager gives false.
-            bool flag = (Module1.LockRecordAt(ptr, index, bLock) < 4096);
-            return flag;
+            return (Module1.LockRecordAt(this.m_pRecordManager, index, bLock) < 4096);
         }
         
         public unsafe bool DeleteRestoreInfo(int index)
         {
-            CNorbelioRecordManager* ptr = this.m_pRecordManager;
-            if ((ptr == null))
+            if ((this.m_pRecordManager == null))
             {
                 return false;
             }
             // Result codes below 4096 count as success, as in ChangeLockData.
-            bool flag = (Module1.DeleteRecordAt(ptr, true, index) < 4096);
-            return flag;
+            return (Module1.DeleteRecordAt(this.m_pRecordManager, true, index) < 4096);
         }
         
         public bool IsVideoVolumeOn()
@@ -659,8 +614,7 @@ namespace moviecreatormodel
         /// </summary>
         private unsafe void KenBurnsParamSet(bool bWide, int lType, float* fStartCenterCoordX, float* fStartCenterCoordY, float* fStartZoomRate, float* fStopCenterCoordX, float* fStopCenterCoordY, float* fStopZoomRate)
         {
-            bool flag = true;
-            if ((bWide == flag))
+            if (bWide)
             {
                 if ((lType == 1))
                 {
@@ -746,7 +700,7 @@ namespace moviecreatormodel
             if ((pTargetObject != null))
             {
                 Module1.SetTransitionType(pTargetObject, type);
-                Module1.SetTransitionDuration(pTargetObject, ((long)(10000000)));
+                Module1.SetTransitionDuration(pTargetObject, 10000000);
                 Module1.SetTransitionEnabled(pTargetObject, true);
             }
         }
@@ -757,7 +711,7 @@ namespace moviecreatormodel
             {
                 // Disabling pairs kNone with duration 0, so no stale duration stays on the object.
                 Module1.SetTransitionType(pTargetObject, eNorbelioTransition.kNone);
-                Module1.SetTransitionDuration(pTargetObject, ((long)(0)));
+                Module1.SetTransitionDuration(pTargetObject, 0);
                 Module1.SetTransitionEnabled(pTargetObject, false);
             }
         }
@@ -768,26 +722,25 @@ namespace moviecreatormodel
         /// </summary>
         private void ResetAllObjectTransition()
         {
-            eTransitionStyle temp = this.m_eTransitionStyle;
-            if ((temp == eTransitionStyle.kStandard))
+            if ((this.m_eTransitionStyle == eTransitionStyle.kStandard))
             {
                 this.TransitionSet(false, eNorbelioTransition.kCut);
             }
             else
             {
-                if ((temp == eTransitionStyle.kFadeinFadeout))
+                if ((this.m_eTransitionStyle == eTransitionStyle.kFadeinFadeout))
                 {
                     this.TransitionSet(false, eNorbelioTransition.kFade);
                 }
                 else
                 {
-                    if ((temp == eTransitionStyle.kWipe))
+                    if ((this.m_eTransitionStyle == eTransitionStyle.kWipe))
                     {
                         this.TransitionSet(false, eNorbelioTransition.kWipe);
                     }
                     else
                     {
-                        if ((temp == eTransitionStyle.kTimelapse))
+                        if ((this.m_eTransitionStyle == eTransitionStyle.kTimelapse))
                         {
                             this.TransitionSet(false, eNorbelioTransition.kNone);
                         }
@@ -823,21 +776,20 @@ namespace moviecreatormodel
         /// </summary>
         private unsafe void CalcTimeInfo(CNorbelioTextObject* pobjTextOut, eTextDispRange rangeTextDisp, long iTextDispDuration)
         {
-            long num;
-            long num2 = this.m_iTrimmedIn;
-            num = this.m_iTrimmedOut;
+            long inPos = this.m_iTrimmedIn;
+            long outPos = this.m_iTrimmedOut;
             if ((rangeTextDisp == eTextDispRange.kRange_Beginning))
             {
-                num = (num2 + iTextDispDuration);
+                outPos = (inPos + iTextDispDuration);
             }
             else
             {
                 if ((rangeTextDisp == eTextDispRange.kRange_Ending))
                 {
-                    num2 = (num - iTextDispDuration);
+                    inPos = (outPos - iTextDispDuration);
                 }
             }
-            Module1.SetTimeRange(pobjTextOut, num2, num, false);
+            Module1.SetTimeRange(pobjTextOut, inPos, outPos, false);
         }
         
         /// <summary>
@@ -890,10 +842,10 @@ namespace moviecreatormodel
         }
         
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions()]
-        protected virtual void Dispose(bool A_0)
+        protected virtual void Dispose(bool disposing)
         {
             // Both branches end in ReleaseNativeResources, because Destroy only calls it.
-            if (A_0)
+            if (disposing)
             {
                 this.Destroy();
             }
@@ -917,7 +869,7 @@ namespace moviecreatormodel
             ON_VOLUME_VALUE = 256;
             PreviewObjectScreenHeight = 240;
             PreviewObjectScreenWidth = 427;
-            ColorBoxLen = ((long)(50000000));
+            ColorBoxLen = 50000000;
             OFF_VOLUME_VALUE = 0;
         }
     }
