@@ -44,7 +44,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe std.mv* IncrementIterator(std.mv* self)
     {
-        *((long *) self) = (long) (*((long *) self) + 4);
+        *((long *) self) = *((long *) self) + 4;
         return self;
     }
 
@@ -120,7 +120,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe std.oh* AdvanceHandle(std.oh* self)
     {
-        *((long *) self) = (long) (*((long *) self) + 4);
+        *((long *) self) = *((long *) self) + 4;
         return self;
     }
 
@@ -211,7 +211,7 @@ internal partial class Module1
         {
             fgn();
         }
-        return (ulong) (_Count * 4);
+        return _Count * 4;
     }
 
     internal static unsafe nikonmedia.eNorbelioTransition* DereferenceIteratorValue(std.mv* self)
@@ -229,7 +229,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe ulong MaxTransitionCount(std.oi* self)
     {
-        return (ulong) 0x3FFFFFFFFFFFFFFF;
+        return 0x3FFFFFFFFFFFFFFF;
     }
 
     internal static unsafe nikonmedia.eNorbelioTransition* AllocateTransitions(std.om* self, ulong _Count)
@@ -241,7 +241,7 @@ internal partial class Module1
             fgn();
         }
         ulong byteCount;
-        byteCount = (ulong) (_Count * 4);
+        byteCount = _Count * 4;
         void* buffer;
         // Requests of 4096 bytes or more go through fml and smaller ones through new. A zero count
         // gives a null buffer instead of an allocation, so callers must accept null for an empty
@@ -271,7 +271,7 @@ internal partial class Module1
 
     internal static unsafe ulong MaxAllocatorCount(std.om* allocator)
     {
-        return (ulong) 0x3FFFFFFFFFFFFFFF;
+        return 0x3FFFFFFFFFFFFFFF;
     }
 
     internal static unsafe std.om* AsAllocatorBaseFromOp(std.op* self)
@@ -291,7 +291,7 @@ internal partial class Module1
         int temp;
         temp = *((int *) _Left);
         *((int *) _Left) = *((int *) _Right);
-        *((int *) _Right) = (int) temp;
+        *((int *) _Right) = temp;
     }
 
     internal static unsafe void AssignTransitionValue(nikonmedia.eNorbelioTransition* _Obj, nikonmedia.eNorbelioTransition* source)
@@ -323,7 +323,7 @@ internal partial class Module1
         int temp;
         temp = *((int *) _Left);
         *((int *) _Left) = *((int *) _Right);
-        *((int *) _Right) = (int) temp;
+        *((int *) _Right) = temp;
     }
 
     internal static unsafe nikonmedia.eNorbelioTransition* ReturnTransitionArg(nikonmedia.eNorbelioTransition* _Val)
@@ -333,7 +333,7 @@ internal partial class Module1
 
     internal static unsafe void* TransitionAsVoidPointer(nikonmedia.eNorbelioTransition* _It)
     {
-        return (void*) _It;
+        return _It;
     }
 
     internal static unsafe nikonmedia.eNorbelioTransition* DereferenceTransitionValuePointer(nikonmedia.eNorbelioTransition** _Val)
@@ -418,9 +418,9 @@ internal partial class Module1
         if (0 != (flags & 1))
         {
             // The size passed here must match the model's allocated size of 224 bytes.
-            delete((void*) self, 224ul);
+            delete(self, 224ul);
         }
-        return (void*) self;
+        return self;
     }
 
     internal static unsafe void* PlacementNewAd(ulong size, void* _Where, g.__clr_placement_new_t tag)
@@ -523,9 +523,9 @@ internal partial class Module1
         index = gxk(self, llPos, bLocalTime);
         if (-1 != index)
         {
-            index = (int) (index + *((int *) self));
+            index = index + *((int *) self);
         }
-        return (int) index;
+        return index;
     }
 
     internal static unsafe CNorbelioTimelineSource** GetTimelineSourceArray(std.qn* self)
@@ -647,7 +647,7 @@ internal partial class Module1
         ulong byteCount;
         // Each element here is 24 bytes, matching the 24 passed to delete when these elements are
         // freed.
-        byteCount = (ulong) (_Count * 24);
+        byteCount = _Count * 24;
         void* buffer;
         if (4096 <= byteCount)
         {
@@ -685,7 +685,7 @@ internal partial class Module1
             fgn();
         }
         ulong byteCount;
-        byteCount = (ulong) (_Count * 24);
+        byteCount = _Count * 24;
         void* buffer;
         if (4096 <= byteCount)
         {
@@ -731,22 +731,22 @@ internal partial class Module1
 
     internal static unsafe void AssignTimelineInfoPointer(std.ma** _Obj, std.ma** source)
     {
-        *((long *) _Obj) = (long) (*((long *) source));
+        *((long *) _Obj) = *((long *) source);
     }
 
     internal static unsafe void DeallocateTimelineInfo(std.qo* _Al, std.ma* _Ptr)
     {
-        delete((void*) _Ptr, 24ul);
+        delete(_Ptr, 24ul);
     }
 
     internal static unsafe void AssignTimelineSourcePointer(std.jn** _Obj, std.jn** source)
     {
-        *((long *) _Obj) = (long) (*((long *) source));
+        *((long *) _Obj) = *((long *) source);
     }
 
     internal static unsafe void DeallocateTimelineSource(std.qp* _Al, std.jn* _Ptr)
     {
-        delete((void*) _Ptr, 24ul);
+        delete(_Ptr, 24ul);
     }
 
     internal static unsafe void DestroyQtList(std.qt* self)
@@ -765,7 +765,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe ulong MaxTimelineInfoCount(std.ly* self)
     {
-        return (ulong) 0x0AAAAAAAAAAAAAAA;
+        return 0x0AAAAAAAAAAAAAAA;
     }
 
     internal static unsafe std.qo* ReturnQoArg(std.qo* self)
@@ -775,7 +775,7 @@ internal partial class Module1
 
     internal static unsafe ulong MaxTimelineSourceCount(std.jk* self)
     {
-        return (ulong) 0x0AAAAAAAAAAAAAAA;
+        return 0x0AAAAAAAAAAAAAAA;
     }
 
     internal static unsafe std.qp* ReturnQpArg(std.qp* self)
@@ -790,12 +790,12 @@ internal partial class Module1
 
     internal static unsafe ulong MaxTimelineInfoCountFromQo(std.qo* allocator)
     {
-        return (ulong) 0x0AAAAAAAAAAAAAAA;
+        return 0x0AAAAAAAAAAAAAAA;
     }
 
     internal static unsafe ulong MaxTimelineSourceCountFromQp(std.qp* allocator)
     {
-        return (ulong) 0x0AAAAAAAAAAAAAAA;
+        return 0x0AAAAAAAAAAAAAAA;
     }
 
     internal static unsafe std.qo* AsTimelineInfoBaseFromQqAlt(std.qq* self)
@@ -805,7 +805,7 @@ internal partial class Module1
 
     internal static unsafe void DeallocateTimelineInfoAlt(std.qo* _Al, std.ma* _Ptr)
     {
-        delete((void*) _Ptr, 24ul);
+        delete(_Ptr, 24ul);
     }
 
     internal static unsafe CNorbelioTimelineInfo** ReturnTimelineInfoPointerArg(CNorbelioTimelineInfo** _Arg)
@@ -815,7 +815,7 @@ internal partial class Module1
 
     internal static unsafe void DeallocateTimelineSourceAlt(std.qp* _Al, std.jn* _Ptr)
     {
-        delete((void*) _Ptr, 24ul);
+        delete(_Ptr, 24ul);
     }
 
     internal static unsafe CNorbelioTimelineSource** ReturnTimelineSourcePointerArg(CNorbelioTimelineSource** _Arg)
@@ -844,7 +844,7 @@ internal partial class Module1
 
     internal static unsafe void* TimelineInfoPointerAsVoid(std.ma** _It)
     {
-        return (void*) _It;
+        return _It;
     }
 
     internal static unsafe std.ma** ReturnTimelineInfoPointerRef(std.ma** _Arg)
@@ -863,7 +863,7 @@ internal partial class Module1
 
     internal static unsafe void* TimelineSourcePointerAsVoid(std.jn** _It)
     {
-        return (void*) _It;
+        return _It;
     }
 
     internal static unsafe std.jn** ReturnTimelineSourcePointerRef(std.jn** _Arg)
@@ -877,7 +877,7 @@ internal partial class Module1
 
     internal static unsafe void AssignHvPointer(std.hv** _Obj, std.hv** source)
     {
-        *((long *) _Obj) = (long) (*((long *) source));
+        *((long *) _Obj) = *((long *) source);
     }
 
     /// <summary>
@@ -888,13 +888,13 @@ internal partial class Module1
     {
         std.hv* previous;
         previous = (std.hv*) (*((long *) _Val));
-        *((long *) _Val) = (long) (*((long *) _New_val));
+        *((long *) _Val) = *((long *) _New_val);
         return previous;
     }
 
     internal static unsafe void AssignTimelineSourcePointerAlt(std.jn** _Obj, std.jn** source)
     {
-        *((long *) _Obj) = (long) (*((long *) source));
+        *((long *) _Obj) = *((long *) source);
     }
 
     internal static unsafe CNorbelioTimelineSource** ReturnTimelineSourcePointerVal2(CNorbelioTimelineSource** _Val)
@@ -908,7 +908,7 @@ internal partial class Module1
 
     internal static unsafe void AssignTimelineInfoPointerAlt(std.ma** _Obj, std.ma** source)
     {
-        *((long *) _Obj) = (long) (*((long *) source));
+        *((long *) _Obj) = *((long *) source);
     }
 
     internal static unsafe CNorbelioTimelineInfo** ReturnTimelineInfoPointerVal2(CNorbelioTimelineInfo** _Val)
@@ -950,12 +950,12 @@ internal partial class Module1
 
     internal static unsafe void CopyTimelineInfoPointer(std.qo* allocator, CNorbelioTimelineInfo** _Ptr, CNorbelioTimelineInfo** source)
     {
-        *((long *) _Ptr) = (long) (*((long *) source));
+        *((long *) _Ptr) = *((long *) source);
     }
 
     internal static unsafe void CopyTimelineSourcePointer(std.qp* allocator, CNorbelioTimelineSource** _Ptr, CNorbelioTimelineSource** source)
     {
-        *((long *) _Ptr) = (long) (*((long *) source));
+        *((long *) _Ptr) = *((long *) source);
     }
 
     internal static unsafe std.jp* ReturnJpArgAlt(std.jp* _Arg)
@@ -975,7 +975,7 @@ internal partial class Module1
     {
         std.hv* previous;
         previous = (std.hv*) (*((long *) _Val));
-        *((long *) _Val) = (long) (*((long *) _New_val));
+        *((long *) _Val) = *((long *) _New_val);
         return previous;
     }
 
@@ -985,8 +985,8 @@ internal partial class Module1
     internal static unsafe ulong ExchangeUlongValue(ulong * _Val, ulong * _New_val)
     {
         ulong previous;
-        previous = (ulong) (*((ulong *) _Val));
-        *((ulong *) _Val) = (ulong) (*((ulong *) _New_val));
+        previous = *((ulong *) _Val);
+        *((ulong *) _Val) = *((ulong *) _New_val);
         return previous;
     }
 
@@ -1009,20 +1009,20 @@ internal partial class Module1
     {
         std.hv* previous;
         previous = (std.hv*) (*((long *) _Val));
-        *((long *) _Val) = (long) (*((long *) _New_val));
+        *((long *) _Val) = *((long *) _New_val);
         return previous;
     }
 
     internal static unsafe void AssignJnPointer(std.jn** _Obj, std.jn** source)
     {
-        *((long *) _Obj) = (long) (*((long *) source));
+        *((long *) _Obj) = *((long *) source);
     }
 
     internal static unsafe std.jn* ExchangeJnPointer(std.jn** _Val, std.jn** _New_val)
     {
         std.jn* previous;
         previous = (std.jn*) (*((long *) _Val));
-        *((long *) _Val) = (long) (*((long *) _New_val));
+        *((long *) _Val) = *((long *) _New_val);
         return previous;
     }
 
@@ -1034,19 +1034,19 @@ internal partial class Module1
 
     internal static unsafe void* TimelineInfoPointerAsVoid(CNorbelioTimelineInfo** _It)
     {
-        return (void*) _It;
+        return _It;
     }
 
     internal static unsafe void* TimelineSourcePointerAsVoid2(CNorbelioTimelineSource** _It)
     {
-        return (void*) _It;
+        return _It;
     }
 
     internal static unsafe std.jn* ExchangeJnPointerAlt(std.jn** _Val, std.jn** _New_val)
     {
         std.jn* previous;
         previous = (std.jn*) (*((long *) _Val));
-        *((long *) _Val) = (long) (*((long *) _New_val));
+        *((long *) _Val) = *((long *) _New_val);
         return previous;
     }
 
@@ -1178,7 +1178,7 @@ internal partial class Module1
             fgn();
         }
         ulong byteCount;
-        byteCount = (ulong) (_Count * 32);
+        byteCount = _Count * 32;
         void* buffer;
         if (4096 <= byteCount)
         {
@@ -1200,7 +1200,7 @@ internal partial class Module1
 
     internal static unsafe void DeallocateTimerNode(std.rh* _Al, std.rd* _Ptr)
     {
-        delete((void*) _Ptr, 32ul);
+        delete(_Ptr, 32ul);
     }
 
     internal static unsafe std.re* ReturnReArg(std.re* _Val)
@@ -1215,12 +1215,12 @@ internal partial class Module1
 
     internal static unsafe void AssignTimerNodePointer(std.rd** _Obj, std.rd** source)
     {
-        *((long *) _Obj) = (long) (*((long *) source));
+        *((long *) _Obj) = *((long *) source);
     }
 
     internal static unsafe void DeallocateTimerNodeAlt(std.rh* _Al, std.rd* _Ptr)
     {
-        delete((void*) _Ptr, 32ul);
+        delete(_Ptr, 32ul);
     }
 
     internal static unsafe std.re* ReturnReArgAlt(std.re* _Val)
@@ -1236,7 +1236,7 @@ internal partial class Module1
         {
             fgn();
         }
-        return (ulong) (_Count * 32);
+        return _Count * 32;
     }
 
     internal static unsafe void DestroyRjList(std.rj* self)
@@ -1249,7 +1249,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe ulong MaxTimerNodeCount(std.rc* self)
     {
-        return (ulong) 0x7FFFFFFFFFFFFFF;
+        return 0x7FFFFFFFFFFFFFF;
     }
 
     internal static unsafe std.rh* ReturnRhArg(std.rh* self)
@@ -1264,7 +1264,7 @@ internal partial class Module1
 
     internal static unsafe ulong MaxTimerNodeCountFromRh(std.rh* allocator)
     {
-        return (ulong) 0x7FFFFFFFFFFFFFF;
+        return 0x7FFFFFFFFFFFFFF;
     }
 
     internal static unsafe std.rh* AsTimerNodeBaseAlt(std.ri* self)
@@ -1288,7 +1288,7 @@ internal partial class Module1
 
     internal static unsafe void* RdPointerAsVoid(std.rd** _It)
     {
-        return (void*) _It;
+        return _It;
     }
 
     internal static unsafe std.rd** ReturnRdPointerRefAlt(std.rd** _Arg)
@@ -1302,7 +1302,7 @@ internal partial class Module1
 
     internal static unsafe void AssignRdPointer(std.rd** _Obj, std.rd** source)
     {
-        *((long *) _Obj) = (long) (*((long *) source));
+        *((long *) _Obj) = *((long *) source);
     }
 
     internal static unsafe std.rd** ReturnRdPointerRefAlt2(std.rd** _Arg)
@@ -1312,7 +1312,7 @@ internal partial class Module1
 
     internal static unsafe void* WindowInfoAsVoid(CNorbelioTimer.WNDINFO* _It)
     {
-        return (void*) _It;
+        return _It;
     }
 
     internal static unsafe void* PlacementNewAd(ulong size, void* _Where, l.__clr_placement_new_t tag)
@@ -1372,7 +1372,7 @@ internal partial class Module1
     {
         if (pBuff != pszFixedBuffer)
         {
-            free((void*) pBuff);
+            free(pBuff);
         }
     }
 }

@@ -297,7 +297,7 @@ internal unsafe partial class Module1
         ObjectManagerState state = Manager(pMgr);
         long other;
         int images = CountImages(state, out other);
-        long round = (long)images * state.TimelapseImageDuration;
+        long round = images * state.TimelapseImageDuration;
         return round == 0 ? 0 : (int)(Math.Max(0, state.BgmTotalDuration - other) / round);
     }
 
@@ -309,7 +309,7 @@ internal unsafe partial class Module1
             return obj.TrimOut - obj.TrimIn;
         case StoryBoardKind.Image:
             if (state.TimelapseMode)
-                return (long)state.TimelapseImageDuration * state.RepeatCount;
+                return state.TimelapseImageDuration * state.RepeatCount;
             return Math.Max(state.ImageDuration, obj.MinimumDuration);
         default:
             return obj.Duration;

@@ -157,7 +157,7 @@ namespace DalnoLor.View
                     bool version1 = data[pos + 8] == 1;
                     int timescalePos = pos + 12 + (version1 ? 16 : 8);
                     uint timescale = ReadUInt32BE(data, timescalePos);
-                    double duration = version1 ? ((double)ReadUInt32BE(data, timescalePos + 4) * 4294967296.0 + ReadUInt32BE(data, timescalePos + 8)) : ReadUInt32BE(data, timescalePos + 4);
+                    double duration = version1 ? (ReadUInt32BE(data, timescalePos + 4) * 4294967296.0 + ReadUInt32BE(data, timescalePos + 8)) : ReadUInt32BE(data, timescalePos + 4);
                     return (timescale > 0) ? duration / timescale : 0;
                 }
                 if (size < 8)

@@ -198,7 +198,7 @@ namespace DalnoLor.View
         private char[] InvalidFileNameChars = new char[] { '\\', '/', ':', '*', '?', '<', '>', '|', '"' };
 
         public ExportWindow( eExportType e = eExportType.eExportCreate,
-                             long d = (long)0,
+                             long d = 0,
                              MainWindow parent = null,
                              bool isIncludeImage = false)
         {
@@ -773,17 +773,17 @@ namespace DalnoLor.View
                 // when the duration is counted in 100-nanosecond units. The 15-minute limit below
                 // uses the same unit: 9,000,000,000 is 900 seconds. Reaching the limit exactly is
                 // also rejected.
-                if (this.TimelineDuration >= (long)36000000000 )
+                if (this.TimelineDuration >= 36000000000 )
                 {
-                    var result = CNorbelioMiscUtil.ShowMsgBox("IDS_ERROR_MESSAGE_OUTPUT_STYLE_OVER_60MIN", "IDS_DIALOG_OUTPUT_TITLE", MessageBoxButton.OK, MessageBoxImage.Error);
+                    CNorbelioMiscUtil.ShowMsgBox("IDS_ERROR_MESSAGE_OUTPUT_STYLE_OVER_60MIN", "IDS_DIALOG_OUTPUT_TITLE", MessageBoxButton.OK, MessageBoxImage.Error);
                     return;
                 }
             }
             else if(selectedText == this.STYLE_YT || selectedText == this.STYLE_SNS)
             {
-                if (this.TimelineDuration >= (long)9000000000)
+                if (this.TimelineDuration >= 9000000000)
                 {
-                    var result = CNorbelioMiscUtil.ShowMsgBox("IDS_ERROR_MESSAGE_OUTPUT_STYLE_OVER_15MIN", "IDS_DIALOG_OUTPUT_TITLE", MessageBoxButton.OK, MessageBoxImage.Error);
+                    CNorbelioMiscUtil.ShowMsgBox("IDS_ERROR_MESSAGE_OUTPUT_STYLE_OVER_15MIN", "IDS_DIALOG_OUTPUT_TITLE", MessageBoxButton.OK, MessageBoxImage.Error);
                     return;
                 }
             }

@@ -614,12 +614,12 @@ namespace DalnoLor.View
 
       System.Drawing.Rectangle rectWork = new System.Drawing.Rectangle();
       // ここは、WindowsFormの値に倍率をつけた値のを使っているので、正しいX値にしてあげる。
-      rectWork.X = (int)((double)slideshowRect.X * fRatio);
-      rectWork.Y = (int)((double)slideshowRect.Y * fRatio);
+      rectWork.X = (int)(slideshowRect.X * fRatio);
+      rectWork.Y = (int)(slideshowRect.Y * fRatio);
 
       // 上の値と別の方法でとれる値に、倍率をつけているので、倍率をつけてあげる。
-      rectWork.Width = (int)((double)slideshowRect.Width * fRatio);
-      rectWork.Height = (int)((double)slideshowRect.Height * fRatio);
+      rectWork.Width = (int)(slideshowRect.Width * fRatio);
+      rectWork.Height = (int)(slideshowRect.Height * fRatio);
 
       // center value
       double x = rectWork.X + (rectWork.Width / 2);
@@ -634,10 +634,10 @@ namespace DalnoLor.View
     private void SetLocationToOverSlideshowScreen(System.Windows.Window window)
     {
       double fRatio = CalcRatioForDpi();
-      window.Left = (double)slideshowRect.X * fRatio;
-      window.Top = (double)slideshowRect.Y * fRatio;
-      window.Width = (double)slideshowRect.Width * fRatio;
-      window.Height = (double)slideshowRect.Height * fRatio;
+      window.Left = slideshowRect.X * fRatio;
+      window.Top = slideshowRect.Y * fRatio;
+      window.Width = slideshowRect.Width * fRatio;
+      window.Height = slideshowRect.Height * fRatio;
       window.Topmost = true;
 
     }
@@ -651,7 +651,7 @@ namespace DalnoLor.View
       // Graphicsで物理ピクセル数を取得できる
       using (System.Drawing.Graphics sysGraph = System.Drawing.Graphics.FromHwnd(interopHelper.Handle))
       {
-        return (double)96 / (double)sysGraph.DpiX;
+        return 96.0 / sysGraph.DpiX;
       }
     }
     #endregion // 専用の定義

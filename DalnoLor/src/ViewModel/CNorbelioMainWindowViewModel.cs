@@ -1364,7 +1364,7 @@ namespace DalnoLor.ViewModel
 
             Guid newGuid = Guid.NewGuid();
 
-            int srcIndex = (int)Model.GetStoryBoardIndexByGuid(srcPanel.GetGuid());
+            int srcIndex = Model.GetStoryBoardIndexByGuid(srcPanel.GetGuid());
             if (Model.CopyStoryboardObject(srcIndex, destIndex, newGuid) == eObjMngResultCode.kSucceed)
             {
                 newPanel = new StoryboardPanel(newGuid, srcPanel.GetMediaType(), srcPanel.GetThumbnails(), srcPanel.GetFilePath(), srcPanel.GetTextClipKind(), srcPanel.GetDispText(), srcPanel.IsSpecifiedFontUsing, "");
@@ -1383,7 +1383,7 @@ namespace DalnoLor.ViewModel
 
             Guid newGuid = Guid.NewGuid();
 
-            int srcIndex = (int)Model.GetStoryBoardIndexByGuid(srcPanel.GetGuid());
+            int srcIndex = Model.GetStoryBoardIndexByGuid(srcPanel.GetGuid());
             if (Model.CopyCachedStoryboardObject(srcIndex, destIndex, newGuid, srcPanel.GetOrgFilePathOfCache()) == eObjMngResultCode.kSucceed)
             {
                 newPanel = new StoryboardPanel(newGuid, srcPanel.GetMediaType(), srcPanel.GetThumbnails(), Model.MakeCacheFilePath(newGuid), srcPanel.GetTextClipKind(), srcPanel.GetDispText(), srcPanel.IsSpecifiedFontUsing, srcPanel.GetOrgFilePathOfCache());
@@ -1544,7 +1544,7 @@ namespace DalnoLor.ViewModel
 
         public int GetStoryBoardIndexByGuid(Guid guid)
         {
-            return (int)this.Model.GetStoryBoardIndexByGuid(guid);
+            return this.Model.GetStoryBoardIndexByGuid(guid);
         }
 
         public void MoveStoryboardObject(int fromIndex, int toIndex, bool bUpdateTimeline)
@@ -2730,7 +2730,7 @@ namespace DalnoLor.ViewModel
             // Export always swaps cached entries back to their originals with true as the second
             // argument, while PrepareSave passes false and does so only when some panel uses a
             // cache file.
-            Model.ReplaceCachedStoryboardToOriginal(mediaPathList, (bool)true);
+            Model.ReplaceCachedStoryboardToOriginal(mediaPathList, true);
         }
 
         #endregion 履歴
