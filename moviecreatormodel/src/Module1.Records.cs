@@ -1161,14 +1161,14 @@ internal unsafe partial class Module1
         return h;
     }
 
-    internal static bool IsSlideshowConfigValid(CNorbelioSlideshowModel* h)
+    internal static bool SaveSlideshowConfig(CNorbelioSlideshowModel* h)
     {
         // The model pointer is reinterpreted as a config, which relies on the config data starting
         // at offset 0 of the model.
         return gkz((CNorbelioSlideshowConfig*)h);
     }
 
-    internal static bool IsSlideshowModelValid(CNorbelioSlideshowModel* h)
+    internal static bool SaveSlideshowBGMFolder(CNorbelioSlideshowModel* h)
     {
         return gla((CNorbelioSlideshowConfig*)h);
     }

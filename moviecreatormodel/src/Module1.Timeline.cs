@@ -7,7 +7,7 @@ using System.Security;
 internal partial class Module1
 {
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsSlideshowFlagOne(CNorbelioSlideshowModel* self)
+    internal static unsafe bool SaveSlideshowSettingPos(CNorbelioSlideshowModel* self)
     {
         // The model is cast straight to its config, so the config must be at the start of the
         // model. The same holds for every config call below.
@@ -15,25 +15,25 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsSlideshowFlagTwo(CNorbelioSlideshowModel* self)
+    internal static unsafe bool SaveSlideshowStartWindowPos(CNorbelioSlideshowModel* self)
     {
         return glc((CNorbelioSlideshowConfig*) self);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsSlideshowFlagThree(CNorbelioSlideshowModel* self)
+    internal static unsafe bool SaveSlideshowMainWindowSize(CNorbelioSlideshowModel* self)
     {
         return gld((CNorbelioSlideshowConfig*) self);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsSlideshowFlagFour(CNorbelioSlideshowModel* self)
+    internal static unsafe bool SaveSlideshowAlertMovieCreateWin32(CNorbelioSlideshowModel* self)
     {
         return gle((CNorbelioSlideshowConfig*) self);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsSlideshowFlagFive(CNorbelioSlideshowModel* self)
+    internal static unsafe bool SaveSlideshowAlertSlideshowWin32(CNorbelioSlideshowModel* self)
     {
         return glf((CNorbelioSlideshowConfig*) self);
     }
@@ -361,20 +361,20 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool TryGetPosition(CNorbelioSlideshowModel* self, int* x, int* y)
+    internal static unsafe bool GetSettingWindowPos(CNorbelioSlideshowModel* self, int* x, int* y)
     {
         // The bool result comes from gku. The outputs x and y are filled by that call.
         return gku((CNorbelioSlideshowConfig*) self, x, y);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool TryGetSize(CNorbelioSlideshowModel* self, int* x, int* y)
+    internal static unsafe bool GetStartWindowPos(CNorbelioSlideshowModel* self, int* x, int* y)
     {
         return gkw((CNorbelioSlideshowConfig*) self, x, y);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool TryGetWindowState(CNorbelioSlideshowModel* self, int* w, int* h, bool* bMaximized)
+    internal static unsafe bool GetMainWindowSize(CNorbelioSlideshowModel* self, int* w, int* h, bool* bMaximized)
     {
         return gky((CNorbelioSlideshowConfig*) self, w, h, bMaximized);
     }
@@ -392,17 +392,17 @@ internal partial class Module1
         glg((CNorbelioSlideshowConfig*) self, path);
     }
 
-    internal static unsafe void SetPosition(CNorbelioSlideshowModel* self, int x, int y)
+    internal static unsafe void SetSettingWindowPos(CNorbelioSlideshowModel* self, int x, int y)
     {
         gkt((CNorbelioSlideshowConfig*) self, x, y);
     }
 
-    internal static unsafe void SetSize(CNorbelioSlideshowModel* self, int x, int y)
+    internal static unsafe void SetStartWindowPos(CNorbelioSlideshowModel* self, int x, int y)
     {
         gkv((CNorbelioSlideshowConfig*) self, x, y);
     }
 
-    internal static unsafe void SetWindowState(CNorbelioSlideshowModel* self, int w, int h, [MarshalAs(UnmanagedType.U1)] bool bMaximized)
+    internal static unsafe void SetMainWindowSize(CNorbelioSlideshowModel* self, int w, int h, [MarshalAs(UnmanagedType.U1)] bool bMaximized)
     {
         gkx((CNorbelioSlideshowConfig*) self, w, h, bMaximized);
     }

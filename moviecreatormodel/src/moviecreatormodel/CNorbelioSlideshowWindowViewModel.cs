@@ -312,7 +312,7 @@ namespace moviecreatormodel
             CNorbelioSlideshowModel* pModel = m_pModel;
             if (pModel != null)
             {
-                r = Module1.IsSlideshowConfigValid(pModel);
+                r = Module1.SaveSlideshowConfig(pModel);
             }
 
             GC.KeepAlive(this);
@@ -326,7 +326,7 @@ namespace moviecreatormodel
             CNorbelioSlideshowModel* pModel = m_pModel;
             if (pModel != null)
             {
-                r = Module1.IsSlideshowModelValid(pModel);
+                r = Module1.SaveSlideshowBGMFolder(pModel);
             }
 
             GC.KeepAlive(this);
@@ -340,7 +340,7 @@ namespace moviecreatormodel
             CNorbelioSlideshowModel* pModel = m_pModel;
             if (pModel != null)
             {
-                r = Module1.IsSlideshowFlagOne(pModel);
+                r = Module1.SaveSlideshowSettingPos(pModel);
             }
 
             GC.KeepAlive(this);
@@ -354,7 +354,7 @@ namespace moviecreatormodel
             CNorbelioSlideshowModel* pModel = m_pModel;
             if (pModel != null)
             {
-                r = Module1.IsSlideshowFlagTwo(pModel);
+                r = Module1.SaveSlideshowStartWindowPos(pModel);
             }
 
             GC.KeepAlive(this);
@@ -368,7 +368,7 @@ namespace moviecreatormodel
             CNorbelioSlideshowModel* pModel = m_pModel;
             if (pModel != null)
             {
-                r = Module1.IsSlideshowFlagThree(pModel);
+                r = Module1.SaveSlideshowMainWindowSize(pModel);
             }
 
             GC.KeepAlive(this);
@@ -382,7 +382,7 @@ namespace moviecreatormodel
             CNorbelioSlideshowModel* pModel = m_pModel;
             if (pModel != null)
             {
-                r = Module1.IsSlideshowFlagFour(pModel);
+                r = Module1.SaveSlideshowAlertMovieCreateWin32(pModel);
             }
 
             GC.KeepAlive(this);
@@ -396,7 +396,7 @@ namespace moviecreatormodel
             CNorbelioSlideshowModel* pModel = m_pModel;
             if (pModel != null)
             {
-                r = Module1.IsSlideshowFlagFive(pModel);
+                r = Module1.SaveSlideshowAlertSlideshowWin32(pModel);
             }
 
             GC.KeepAlive(this);
