@@ -295,10 +295,10 @@ namespace moviecreatormodel
             if (!IsInitialized())
                 return false;
 
-            bool is_ = Module1.IsElapsedMaxTime(m_pModel);
+            bool isElapsed = Module1.IsElapsedMaxTime(m_pModel);
 
             GC.KeepAlive(this);
-            return is_;
+            return isElapsed;
         }
 
         /// <summary>
@@ -308,99 +308,92 @@ namespace moviecreatormodel
         [return: MarshalAs(UnmanagedType.U1)]
         public bool SaveConfig()
         {
-            bool r = false;
-            CNorbelioSlideshowModel* pModel = m_pModel;
-            if (pModel != null)
+            bool isSaved = false;
+            if (m_pModel != null)
             {
-                r = Module1.SaveSlideshowConfig(pModel);
+                isSaved = Module1.SaveSlideshowConfig(m_pModel);
             }
 
             GC.KeepAlive(this);
-            return r;
+            return isSaved;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
         public bool SaveBGMFolder()
         {
-            bool r = false;
-            CNorbelioSlideshowModel* pModel = m_pModel;
-            if (pModel != null)
+            bool isSaved = false;
+            if (m_pModel != null)
             {
-                r = Module1.SaveSlideshowBGMFolder(pModel);
+                isSaved = Module1.SaveSlideshowBGMFolder(m_pModel);
             }
 
             GC.KeepAlive(this);
-            return r;
+            return isSaved;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
         public bool SaveSettingPos()
         {
-            bool r = false;
-            CNorbelioSlideshowModel* pModel = m_pModel;
-            if (pModel != null)
+            bool isSaved = false;
+            if (m_pModel != null)
             {
-                r = Module1.SaveSlideshowSettingPos(pModel);
+                isSaved = Module1.SaveSlideshowSettingPos(m_pModel);
             }
 
             GC.KeepAlive(this);
-            return r;
+            return isSaved;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
         public bool SaveStartWindowPos()
         {
-            bool r = false;
-            CNorbelioSlideshowModel* pModel = m_pModel;
-            if (pModel != null)
+            bool isSaved = false;
+            if (m_pModel != null)
             {
-                r = Module1.SaveSlideshowStartWindowPos(pModel);
+                isSaved = Module1.SaveSlideshowStartWindowPos(m_pModel);
             }
 
             GC.KeepAlive(this);
-            return r;
+            return isSaved;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
         public bool SaveMainWindowSize()
         {
-            bool r = false;
-            CNorbelioSlideshowModel* pModel = m_pModel;
-            if (pModel != null)
+            bool isSaved = false;
+            if (m_pModel != null)
             {
-                r = Module1.SaveSlideshowMainWindowSize(pModel);
+                isSaved = Module1.SaveSlideshowMainWindowSize(m_pModel);
             }
 
             GC.KeepAlive(this);
-            return r;
+            return isSaved;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
         public bool SaveAlertMovieCreateWin32()
         {
-            bool r = false;
-            CNorbelioSlideshowModel* pModel = m_pModel;
-            if (pModel != null)
+            bool isSaved = false;
+            if (m_pModel != null)
             {
-                r = Module1.SaveSlideshowAlertMovieCreateWin32(pModel);
+                isSaved = Module1.SaveSlideshowAlertMovieCreateWin32(m_pModel);
             }
 
             GC.KeepAlive(this);
-            return r;
+            return isSaved;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
         public bool SaveAlertSlideshowWin32()
         {
-            bool r = false;
-            CNorbelioSlideshowModel* pModel = m_pModel;
-            if (pModel != null)
+            bool isSaved = false;
+            if (m_pModel != null)
             {
-                r = Module1.SaveSlideshowAlertSlideshowWin32(pModel);
+                isSaved = Module1.SaveSlideshowAlertSlideshowWin32(m_pModel);
             }
 
             GC.KeepAlive(this);
-            return r;
+            return isSaved;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
