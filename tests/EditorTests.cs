@@ -46,7 +46,7 @@ public class EditorTests : IDisposable
         eTextClipKind kind = eTextClipKind.kNone;
         Assert.True(model.GetClipColorInfo(gt, ref clipText, ref bg, ref kind));
         Assert.Equal(Color.Navy.ToArgb(), bg.ToArgb());
-        Assert.Equal(eTextClipKind.Title, kind);
+        Assert.Equal(eTextClipKind.kTitleClip, kind);
         Assert.False(model.GetClipColorInfo(ga, ref clipText, ref bg, ref kind));
 
         Assert.False(model.IsMovieTrimmed(gm));

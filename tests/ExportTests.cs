@@ -38,9 +38,9 @@ public class ExportTests : IDisposable
         CQuaroNex model = m_folder.SetupModel("image=" + a, "movie=" + movie);
         Guid gm = model.GetStoryBoardGuidList()[1];
         model.SetMovieTrimInOut(gm, 2 * Second, 6 * Second);
-        Assert.True(model.InsertColorBoxObjectWithText(Guid.NewGuid(), 2, Color.Red, new CTextInfo { strText = "End", durationDisp = 3 * Second }, eTextClipKind.Ending));
+        Assert.True(model.InsertColorBoxObjectWithText(Guid.NewGuid(), 2, Color.Red, new CTextInfo { strText = "End", durationDisp = 3 * Second }, eTextClipKind.kTitleClipBgColor));
         Assert.True(model.AppendAudioObject(song));
-        model.TransitionChange(eTransitionStyle.kCrossDissolve);
+        model.TransitionChange(eTransitionStyle.kFadeinFadeout);
         model.KenBurnsChange(true);
         model.ReplaceCachedStoryboardToOriginal(new List<string> { "", "", "" }, true);
 
@@ -63,7 +63,7 @@ public class ExportTests : IDisposable
         CQuaroNex model = m_folder.SetupModel("image=" + m_folder.File("a.jpg"), "image=" + m_folder.File("b.jpg"));
         var expected = new Dictionary<eTransitionStyle, string>
         {
-            { eTransitionStyle.kHardCut, "transition=kCut 1" },
+            { eTransitionStyle.kTransitionStandard, "transition=kCut 1" },
             { eTransitionStyle.kWipe, "transition=kWipe 1" },
             { eTransitionStyle.kTimeLapse, "transition=none" },
         };
@@ -88,9 +88,9 @@ public class ExportTests : IDisposable
         string path = Path.Combine(m_folder.Folder, "out.mp4");
         Assert.True(model.ExportFile(path, eExportFormatType.eFormatMP4, eExportCodecType.eH264, eExportCodecType.eAAC, 640, 480, 30, 1000000, 2, 48000, 16, false));
         Thread.Sleep(200);
-        Assert.InRange(model.GetSeek(eTargetObject.ePlayer), 1, model.GetDuration(eTargetObject.ePlayer) - 1);
-        model.Stop(eTargetObject.ePlayer);
-        Thread.Sleep((int)(model.GetDuration(eTargetObject.ePlayer) / Second * 1000 / 50) + 300);
+        Assert.InRange(model.GetSeek(eTargetObject.kTimeline), 1, model.GetDuration(eTargetObject.kTimeline) - 1);
+        model.Stop(eTargetObject.kTimeline);
+        Thread.Sleep((int)(model.GetDuration(eTargetObject.kTimeline) / Second * 1000 / 50) + 300);
         Assert.False(File.Exists(path));
         Assert.False(new CQuaroNex(null).ExportFile(path, eExportFormatType.eFormatMP4, eExportCodecType.eH264, eExportCodecType.eAAC, 640, 480, 30, 1000000, 2, 48000, 16, false));
     }

@@ -19,19 +19,19 @@ public class PreviewTests : IDisposable
     {
         CQuaroNex model = m_folder.SetupModel("image=" + m_folder.File("a.jpg"), "image=" + m_folder.File("b.jpg"));
         Assert.Equal(15 * Second, model.UpdateTimelineObject());
-        Assert.Equal(15 * Second, model.GetDuration(eTargetObject.ePlayer));
-        model.SetSeek(eTargetObject.ePlayer, 5 * Second);
-        model.Play(eTargetObject.ePlayer);
+        Assert.Equal(15 * Second, model.GetDuration(eTargetObject.kTimeline));
+        model.SetSeek(eTargetObject.kTimeline, 5 * Second);
+        model.Play(eTargetObject.kTimeline);
         Thread.Sleep(300);
-        model.Pause(eTargetObject.ePlayer);
-        long paused = model.GetSeek(eTargetObject.ePlayer);
+        model.Pause(eTargetObject.kTimeline);
+        long paused = model.GetSeek(eTargetObject.kTimeline);
         Assert.InRange(paused, 5 * Second + 2000000, 5 * Second + 20000000);
         Thread.Sleep(100);
-        Assert.Equal(paused, model.GetSeek(eTargetObject.ePlayer));
-        model.SetSeek(eTargetObject.ePlayer, 99 * Second);
-        Assert.Equal(15 * Second, model.GetSeek(eTargetObject.ePlayer));
-        model.Stop(eTargetObject.ePlayer);
-        Assert.Equal(0, model.GetSeek(eTargetObject.ePlayer));
+        Assert.Equal(paused, model.GetSeek(eTargetObject.kTimeline));
+        model.SetSeek(eTargetObject.kTimeline, 99 * Second);
+        Assert.Equal(15 * Second, model.GetSeek(eTargetObject.kTimeline));
+        model.Stop(eTargetObject.kTimeline);
+        Assert.Equal(0, model.GetSeek(eTargetObject.kTimeline));
         Assert.Equal(0, model.GetSeek(eTargetObject.kPreview));
     }
 
@@ -42,15 +42,15 @@ public class PreviewTests : IDisposable
         string movie = m_folder.Movie("m.mp4", 1, 640, 480, 25);
         model.LoadToPreviewObject(movie);
         Assert.Equal(25, model.GetFrameRate(movie));
-        Assert.Equal(Second, model.GetDuration(eTargetObject.kTargetPreview));
-        model.Next(eTargetObject.kTargetPreview);
-        model.Next(eTargetObject.kTargetPreview);
-        Assert.Equal(2 * Second / 25, model.GetSeek(eTargetObject.kTargetPreview));
-        model.Prev(eTargetObject.kTargetPreview);
-        Assert.Equal(Second / 25, model.GetSeek(eTargetObject.kTargetPreview));
-        model.Start(eTargetObject.kTargetPreview);
+        Assert.Equal(Second, model.GetDuration(eTargetObject.kPreview));
+        model.Next(eTargetObject.kPreview);
+        model.Next(eTargetObject.kPreview);
+        Assert.Equal(2 * Second / 25, model.GetSeek(eTargetObject.kPreview));
+        model.Prev(eTargetObject.kPreview);
+        Assert.Equal(Second / 25, model.GetSeek(eTargetObject.kPreview));
+        model.Start(eTargetObject.kPreview);
         Thread.Sleep(1500);
-        Assert.Equal(Second, model.GetSeek(eTargetObject.kTargetPreview));
+        Assert.Equal(Second, model.GetSeek(eTargetObject.kPreview));
     }
 
     [Fact]

@@ -62,7 +62,7 @@ public class StoryboardTests : IDisposable
         Assert.True(model.SeekToStoryboardHeadPosition(2));
         Assert.Equal(10 * Second, model.GetSeek(eTargetObject.kTimeline));
         Assert.False(model.SeekToStoryboardHeadPosition(3));
-        Assert.Equal(10 * Second, model.GetSeek(eTargetObject.ePlayer));
+        Assert.Equal(10 * Second, model.GetSeek(eTargetObject.kTimeline));
     }
 
     [Fact]
@@ -77,7 +77,7 @@ public class StoryboardTests : IDisposable
         // A style change as the editor makes it: the style, then the time setting of its kind. The
         // pictures then last the starting 0.5 s, shown twice.
         model.TransitionChange(eTransitionStyle.kTimeLapse);
-        model.TimeSettingChange(eTimeSetting.kTimelapsTimeByAudioMax, null);
+        model.TimeSettingChange(eTimeSetting.kRepeat2, null);
         Assert.Equal(2 * 2 * 5000000 + 5 * Second, model.UpdateTimelineObject());
 
         model.SetBgmTotalDuration(4 * Second);

@@ -272,8 +272,8 @@ namespace DalnoLor.View
         {
             ViewModel.FinishedConstructProcess();
             ViewModel.OnChangedStoryboardCount();
-            ViewModel.IsTitleExist = PanelList.Count > 0 && PanelList[0].GetTextClipKind() == eTextClipKind.Title;
-            ViewModel.IsEndingExist = PanelList.Count > 0 && PanelList[PanelList.Count - 1].GetTextClipKind() == eTextClipKind.Ending;
+            ViewModel.IsTitleExist = PanelList.Count > 0 && PanelList[0].GetTextClipKind() == eTextClipKind.kTitleClip;
+            ViewModel.IsEndingExist = PanelList.Count > 0 && PanelList[PanelList.Count - 1].GetTextClipKind() == eTextClipKind.kTitleClipBgColor;
             ViewModel.UpdateTimeline(updateEndPos: true, updateCurrentPos: false, seekToTimelineHead: true);
         }
 
@@ -425,19 +425,19 @@ namespace DalnoLor.View
 
         private void btnTitle_Click(object sender, RoutedEventArgs e)
         {
-            AddOrEditTextClip(eTextClipKind.Title, 0, ViewModel.IsTitleExist ? PanelList[0] : null, App.StoredTextInfoForTitleEnding);
+            AddOrEditTextClip(eTextClipKind.kTitleClip, 0, ViewModel.IsTitleExist ? PanelList[0] : null, App.StoredTextInfoForTitleEnding);
         }
 
         private void btnEnding_Click(object sender, RoutedEventArgs e)
         {
-            AddOrEditTextClip(eTextClipKind.Ending, PanelList.Count, ViewModel.IsEndingExist ? PanelList[PanelList.Count - 1] : null, App.StoredTextInfoForTitleEnding);
+            AddOrEditTextClip(eTextClipKind.kTitleClipBgColor, PanelList.Count, ViewModel.IsEndingExist ? PanelList[PanelList.Count - 1] : null, App.StoredTextInfoForTitleEnding);
         }
 
         private void btnMessage_Click(object sender, RoutedEventArgs e)
         {
             List<StoryboardPanel> selected = SelectedPanels;
             int index = (selected.Count > 0) ? PanelList.IndexOf(selected[selected.Count - 1]) + 1 : PanelList.Count;
-            AddOrEditTextClip(eTextClipKind.Message, index, null, App.StoredTextInfoForMessage);
+            AddOrEditTextClip(eTextClipKind.kMessageClip, index, null, App.StoredTextInfoForMessage);
         }
         #endregion
 

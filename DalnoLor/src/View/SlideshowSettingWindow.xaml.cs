@@ -72,18 +72,18 @@ namespace DalnoLor.View
             //適用するトランジション
             switch (this.viewModel.GetStyle())
             {
-                case moviecreatormodel.eTransitionStyle.eSTANDARD:
+                case moviecreatormodel.eTransitionStyle.kTransitionStandard:
                     // Setting SelectedIndex raises SelectionChanged, which fills in the guidance
                     // text.
                     this.comboBoxStyle.SelectedIndex = 0;
                     break;
-                case moviecreatormodel.eTransitionStyle.eFADE:
+                case moviecreatormodel.eTransitionStyle.kFadeinFadeout:
                     this.comboBoxStyle.SelectedIndex = 1;
                     break;
-                case moviecreatormodel.eTransitionStyle.eWIPE:
+                case moviecreatormodel.eTransitionStyle.kWipe:
                     this.comboBoxStyle.SelectedIndex = 2;
                     break;
-                case moviecreatormodel.eTransitionStyle.eRANDOM:
+                case moviecreatormodel.eTransitionStyle.kRandom:
                     this.comboBoxStyle.SelectedIndex = 3;
                     break;
                 default:
@@ -183,24 +183,24 @@ namespace DalnoLor.View
             this.viewModel.SetPlayMovie(playMovie);
 
             //適用するトランジション
-            moviecreatormodel.eTransitionStyle transtionStyle = moviecreatormodel.eTransitionStyle.eSTANDARD;
-            // Reverses the mapping used in Loaded. An unexpected index is saved as eSTANDARD.
+            moviecreatormodel.eTransitionStyle transtionStyle = moviecreatormodel.eTransitionStyle.kTransitionStandard;
+            // Reverses the mapping used in Loaded. An unexpected index is saved as kTransitionStandard.
             switch (this.comboBoxStyle.SelectedIndex)
             {
                 case 0:
-                    transtionStyle = moviecreatormodel.eTransitionStyle.eSTANDARD;
+                    transtionStyle = moviecreatormodel.eTransitionStyle.kTransitionStandard;
                     break;
                 case 1:
-                    transtionStyle = moviecreatormodel.eTransitionStyle.eFADE;
+                    transtionStyle = moviecreatormodel.eTransitionStyle.kFadeinFadeout;
                     break;
                 case 2:
-                    transtionStyle = moviecreatormodel.eTransitionStyle.eWIPE;
+                    transtionStyle = moviecreatormodel.eTransitionStyle.kWipe;
                     break;
                 case 3:
-                    transtionStyle = moviecreatormodel.eTransitionStyle.eRANDOM;
+                    transtionStyle = moviecreatormodel.eTransitionStyle.kRandom;
                     break;
                 default:
-                    transtionStyle = moviecreatormodel.eTransitionStyle.eSTANDARD;
+                    transtionStyle = moviecreatormodel.eTransitionStyle.kTransitionStandard;
                     break;
             }
             this.viewModel.SetStyle(transtionStyle);

@@ -128,7 +128,7 @@ namespace DalnoLor.View
         {
             MainWindow main = ParentMainWindow;
             TextSetWindow textWindow = new TextSetWindow(main);
-            eTextClipKind kind = (GetMediaType() == eMediaType.kTextClip) ? GetTextClipKind() : eTextClipKind.Other;
+            eTextClipKind kind = (GetMediaType() == eMediaType.kTextClip) ? GetTextClipKind() : eTextClipKind.kOtherClip;
             textWindow.PrepareModifyText(this, GetFilePath(), kind);
             if (textWindow.ShowDialog() == true)
             {

@@ -165,7 +165,7 @@ namespace DalnoLor.View
 
             // Other clips have no background colour, so the picker is hidden and the colour is not
             // copied into rectBackColor on load.
-            if (textClipKind == eTextClipKind.Other)
+            if (textClipKind == eTextClipKind.kOtherClip)
             {
                 ViewModel.BGColorVisibility = Visibility.Hidden;
             }
@@ -233,7 +233,7 @@ namespace DalnoLor.View
             // Existing text, or modifying a Title or Ending, keeps what the view model already
             // holds; otherwise the stored per-kind defaults are loaded from App.
             if (hasCurrentText
-                || ((ViewModel.TargetTextClipKind == eTextClipKind.Title || ViewModel.TargetTextClipKind == eTextClipKind.Ending)
+                || ((ViewModel.TargetTextClipKind == eTextClipKind.kTitleClip || ViewModel.TargetTextClipKind == eTextClipKind.kTitleClipBgColor)
                 && ViewModel.IsModifyTextToStoryboard == true))
             {
                 txtSetArea.Foreground = EnableTextBrush;
@@ -248,18 +248,18 @@ namespace DalnoLor.View
                 bool isFontLoaded = false;
                 switch (ViewModel.TargetTextClipKind)
                 {
-                    case eTextClipKind.Title:
-                    case eTextClipKind.Ending:
+                    case eTextClipKind.kTitleClip:
+                    case eTextClipKind.kTitleClipBgColor:
                         ViewModel.LoadTextInfo(App.StoredTextInfoForTitleEnding);
                         isFontLoaded = App.IsTitleEndingFontSpecified;
                         break;
 
-                    case eTextClipKind.Message:
+                    case eTextClipKind.kMessageClip:
                         ViewModel.LoadTextInfo(App.StoredTextInfoForMessage);
                         isFontLoaded = App.IsMessageClipFontSpecified;
                         break;
 
-                    case eTextClipKind.Other:
+                    case eTextClipKind.kOtherClip:
                         ViewModel.LoadTextInfo(App.StoredTextInfoForOthers);
                         isFontLoaded = App.IsOtherClipFontSpecified;
                         break;
@@ -269,7 +269,7 @@ namespace DalnoLor.View
                 txtFontName.Foreground = ViewModel.IsFontSpecified ? EnableTextBrush : DisableTextBrush;
 
                 //事前に特徴的な文字を表示させる
-                if (ViewModel.TargetTextClipKind == eTextClipKind.Other || ViewModel.TargetTextClipKind == eTextClipKind.Message)
+                if (ViewModel.TargetTextClipKind == eTextClipKind.kOtherClip || ViewModel.TargetTextClipKind == eTextClipKind.kMessageClip)
                 {
                     txtSetArea.Foreground = DisableTextBrush;
                     ViewModel.IsTempInputGuideShow = true;
@@ -285,11 +285,11 @@ namespace DalnoLor.View
 
                     switch (ViewModel.TargetTextClipKind)
                     {
-                        case eTextClipKind.Title:
+                        case eTextClipKind.kTitleClip:
                             ViewModel.CurrentText = DefaultStr_Title;
                             break;
 
-                        case eTextClipKind.Ending:
+                        case eTextClipKind.kTitleClipBgColor:
                             ViewModel.CurrentText = DefaultStr_Ending;
                             break;
                     }
@@ -406,7 +406,7 @@ namespace DalnoLor.View
                 //ファイルが他のアプリケーションにより使用されています。別のアプリケーションで使用している、使用中のフォントファイル範囲での描画に失敗すると、ダイアログで例外が発生します
                 CNorbelioMiscUtil.ShowMsgBox("IDS_WARNING_MESSAGE_USING_BY_OTHER_APP2", "IDS_APPLICATION_NAME", MessageBoxButton.OK, MessageBoxImage.Warning);
                 System.Drawing.Color textColor = System.Drawing.Color.Black;
-                if (ViewModel.TargetTextClipKind == eTextClipKind.Title || ViewModel.TargetTextClipKind == eTextClipKind.Ending)
+                if (ViewModel.TargetTextClipKind == eTextClipKind.kTitleClip || ViewModel.TargetTextClipKind == eTextClipKind.kTitleClipBgColor)
                 {
                     textColor = System.Drawing.Color.White;
                 }
@@ -560,7 +560,7 @@ namespace DalnoLor.View
             NewTextInfo = ViewModel.NewTextInfoContainer;
 
             // Range and duration are pushed to the panel only for image clips.
-            if (CalledPanel != null && CalledPanel.GetMediaType() == eMediaType.IMAGE)
+            if (CalledPanel != null && CalledPanel.GetMediaType() == eMediaType.kImageType)
             {
                 CalledPanel.SetImageTextRange(NewTextInfo.rangeDisp);
                 CalledPanel.SetImageTextDuration(NewTextInfo.durationDisp);

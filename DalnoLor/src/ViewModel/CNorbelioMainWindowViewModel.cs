@@ -128,7 +128,7 @@ namespace DalnoLor.ViewModel
             this.audioCollection = new AudioItemCollection();
             this.audioCollection.CollectionChanged += this.listBoxAudios_CollectionChanged;
 
-            this.CurrentTimeSetting = eTimeSetting.kTimeByAudioMax;
+            this.CurrentTimeSetting = eTimeSetting.kNormal;
             this.IsUserChangedNormalPlaybackCombo = false;
             this.OnChangeTransitionStyle();
 
@@ -913,7 +913,7 @@ namespace DalnoLor.ViewModel
                     else
                     {
                         result = true;
-                        Model.TimeSettingChange(eTimeSetting.kBgmTimeByTimelapsImages, CollectImageTextDurationInfo());
+                        Model.TimeSettingChange(eTimeSetting.kRepeatAdjustBgm, CollectImageTextDurationInfo());
                     }
 
                 }
@@ -929,7 +929,7 @@ namespace DalnoLor.ViewModel
                     else
                     {
                         result = true;
-                        Model.TimeSettingChange(eTimeSetting.kBgmTimeByImages, CollectImageTextDurationInfo());
+                        Model.TimeSettingChange(eTimeSetting.kDurationAdjustBgm, CollectImageTextDurationInfo());
                     }
                 }
             }
@@ -1587,11 +1587,11 @@ namespace DalnoLor.ViewModel
             switch (this.IndexOfStyleCombo)
             {
                 case 0:
-                    this.CurrentStyle = eTransitionStyle.kHardCut;
+                    this.CurrentStyle = eTransitionStyle.kTransitionStandard;
                     this.StrStyleGuidance = GetString("IDS_AREA_STYLESET_STYLE_STANDARD_GUIDANCE");
                     break;
                 case 1:
-                    this.CurrentStyle = eTransitionStyle.kCrossDissolve;
+                    this.CurrentStyle = eTransitionStyle.kFadeinFadeout;
                     this.StrStyleGuidance = GetString("IDS_AREA_STYLESET_STYLE_FADE_GUIDANCE");
                     break;
                 case 2:
@@ -1727,26 +1727,26 @@ namespace DalnoLor.ViewModel
             {
                 case 0:
                     if (this.CurrentStyle == eTransitionStyle.kTimeLapse)
-                        this.CurrentTimeSetting = eTimeSetting.kTimelapsTimeByAudioMin;
+                        this.CurrentTimeSetting = eTimeSetting.kRepeat1;
                     else
-                        this.CurrentTimeSetting = eTimeSetting.kTimeByAudioMin;
+                        this.CurrentTimeSetting = eTimeSetting.kFast;
 
                     break;
                 case 1:
                     if (this.CurrentStyle == eTransitionStyle.kTimeLapse)
-                        this.CurrentTimeSetting = eTimeSetting.kTimelapsTimeByAudioMax;
+                        this.CurrentTimeSetting = eTimeSetting.kRepeat2;
                     else
-                        this.CurrentTimeSetting = eTimeSetting.kTimeByAudioMax;
+                        this.CurrentTimeSetting = eTimeSetting.kNormal;
                     break;
                 case 2:
                     if (this.CurrentStyle == eTransitionStyle.kTimeLapse)
-                        this.CurrentTimeSetting = eTimeSetting.kTimelapsTimeByVideo;                   
+                        this.CurrentTimeSetting = eTimeSetting.kRepeat3;                   
                     else
-                        this.CurrentTimeSetting = eTimeSetting.kTimeByVideo;                   
+                        this.CurrentTimeSetting = eTimeSetting.kSlow;                   
                     break;
                 case 3:
                     if (this.CurrentStyle == eTransitionStyle.kTimeLapse)
-                        this.CurrentTimeSetting = eTimeSetting.kTimelapsTimeByImages;
+                        this.CurrentTimeSetting = eTimeSetting.kRepeat5;
                     // Index 3 is only valid for time-lapse; in other styles CurrentTimeSetting
                     // keeps its previous value.
                     break;
@@ -1901,7 +1901,7 @@ namespace DalnoLor.ViewModel
 
             if (CurrentFPSVisible == Visibility.Visible)
             {
-                StrPreviewCurrentFrameRate = Model.GetFPS(eTargetObject.kStoryboard2Obj).ToString("F");
+                StrPreviewCurrentFrameRate = Model.GetFPS(eTargetObject.kTimeline).ToString("F");
                 RaisePropertyChanged(() => StrPreviewCurrentFrameRate);
             }
 
@@ -2019,7 +2019,7 @@ namespace DalnoLor.ViewModel
 
             this.Suspend();
             this.UpdateStoryboardPanels();
-            this.Model.ClearCacheImage(eTargetObject.kStoryboard2Obj);
+            this.Model.ClearCacheImage(eTargetObject.kTimeline);
             this.UpdateTimeline(updateEndPos: true, updateCurrentPos: false);
             this.Resume();
         }
@@ -2548,23 +2548,23 @@ namespace DalnoLor.ViewModel
 
             switch (curSetting)
             {
-                case eTimeSetting.kTimeByAudioMin:
-                case eTimeSetting.kTimeByAudioMax:
-                case eTimeSetting.kTimeByVideo:
+                case eTimeSetting.kFast:
+                case eTimeSetting.kNormal:
+                case eTimeSetting.kSlow:
                     // The three non-time-lapse settings are cast straight to the combo index,
-                    // which relies on the enum values of kTimeByAudioMin, kTimeByAudioMax and
-                    // kTimeByVideo being 0, 1 and 2.
+                    // which relies on the enum values of kFast, kNormal and
+                    // kSlow being 0, 1 and 2.
                     orgIndexOfNormalPlaybackCombo = (int)curSetting; break;
-                case eTimeSetting.kTimelapsTimeByAudioMin:
+                case eTimeSetting.kRepeat1:
                     orgIndexOfNormalPlaybackCombo = 0; break;
-                case eTimeSetting.kTimelapsTimeByAudioMax:
+                case eTimeSetting.kRepeat2:
                     orgIndexOfNormalPlaybackCombo = 1; break;
-                case eTimeSetting.kTimelapsTimeByVideo:
+                case eTimeSetting.kRepeat3:
                     orgIndexOfNormalPlaybackCombo = 2; break;
-                case eTimeSetting.kTimelapsTimeByImages:
+                case eTimeSetting.kRepeat5:
                     orgIndexOfNormalPlaybackCombo = 3; break;
-                case eTimeSetting.kBgmTimeByImages:
-                case eTimeSetting.kBgmTimeByTimelapsImages:
+                case eTimeSetting.kDurationAdjustBgm:
+                case eTimeSetting.kRepeatAdjustBgm:
                     // For the BGM-timed settings the combo keeps its current index and only the
                     // BGM check box is restored.
                     isCheckedAdjustBgmPlay = true; break;

@@ -30,12 +30,12 @@ namespace DalnoLor.ViewModel
 			// Any other kind leaves target at its default enum value.
 			switch (viewModelKind)
 			{
-				case eViewModelKind.ePlayer:
-					target = eTargetObject.ePlayer;
+				case eViewModelKind.kMainViewModel:
+					target = eTargetObject.kTimeline;
 					break;
-				case eViewModelKind.eCapture:
-				case eViewModelKind.eExternal:
-					target = eTargetObject.eCapture;
+				case eViewModelKind.kTrimViewModel:
+				case eViewModelKind.kTextSetViewModel:
+					target = eTargetObject.kPreview;
 					break;
 				default:
 					break;

@@ -205,7 +205,7 @@ namespace DalnoLor.ViewModel
 				// media reports a successful init.
 				if (errorCode == (int)eMediaInterfaceErrorCode.S_OK)
 				{
-					MaxValue = Model.GetDuration(eTargetObject.ePlayer);
+					MaxValue = Model.GetDuration(eTargetObject.kTimeline);
 
 					processingTimer.Start();
 				}
@@ -218,7 +218,7 @@ namespace DalnoLor.ViewModel
 		/// </summary>
 		private void processingTimerTick(object sender, EventArgs e)
 		{
-			ProcessedValue = Model.GetSeek(eTargetObject.ePlayer);
+			ProcessedValue = Model.GetSeek(eTargetObject.kTimeline);
 
 			if(CounterVisibility == System.Windows.Visibility.Visible)
 			{
@@ -396,7 +396,7 @@ namespace DalnoLor.ViewModel
 										 )
 									)
 				{
-					MaxValue = Model.GetDuration(eTargetObject.ePlayer);
+					MaxValue = Model.GetDuration(eTargetObject.kTimeline);
 
 					processingTimer.Start();
 				}
@@ -423,7 +423,7 @@ namespace DalnoLor.ViewModel
 			// IsCanceled is set before Stop so that a completion event raised while stopping does
 			// not set DialogResult again.
 			IsCanceled = true;
-			Model.Stop(eTargetObject.ePlayer);
+			Model.Stop(eTargetObject.kTimeline);
 			MyView.DialogResult = false;
 			MyView.Close();
 		}

@@ -116,9 +116,9 @@ namespace DalnoLor.ViewModel
                 {
                     switch (TextClipKind)
                     {
-                        case eTextClipKind.Title:   DispFileNameText = GetString("IDS_AREA_STORYBOAD_TITLE_CLIP_NAME");   break;
-                        case eTextClipKind.ED:      DispFileNameText = GetString("IDS_AREA_STORYBOAD_ENDING_CLIP_NAME"); break;
-                        case eTextClipKind.Comment: DispFileNameText = GetString("IDS_AREA_STORYBOAD_MESSAGE_CLIP_NAME"); break;
+                        case eTextClipKind.kTitleClip:   DispFileNameText = GetString("IDS_AREA_STORYBOAD_TITLE_CLIP_NAME");   break;
+                        case eTextClipKind.kTitleClipBgColor:      DispFileNameText = GetString("IDS_AREA_STORYBOAD_ENDING_CLIP_NAME"); break;
+                        case eTextClipKind.kMessageClip: DispFileNameText = GetString("IDS_AREA_STORYBOAD_MESSAGE_CLIP_NAME"); break;
                     }
                     DispOnlyFileNameText = string.Empty;
                     DispFileExtensionText = string.Empty;
@@ -247,8 +247,8 @@ namespace DalnoLor.ViewModel
                     if (value == true)
                     {
                         OnlyMouseoverItemsVisibility = Visibility.Visible;
-                        TrimButtonVisibility = MediaType == eMediaType.Movie ? Visibility.Visible : Visibility.Hidden;
-                        DurationTextVisibility = MediaType == eMediaType.Picture ? Visibility.Hidden : Visibility.Visible;
+                        TrimButtonVisibility = MediaType == eMediaType.kMovieType ? Visibility.Visible : Visibility.Hidden;
+                        DurationTextVisibility = MediaType == eMediaType.kImageType ? Visibility.Hidden : Visibility.Visible;
 
                         IconMovieOnNotSelectedVisibility = Visibility.Hidden;
                         IconMovieOnSelectedVisibility = Visibility.Hidden;
@@ -288,14 +288,14 @@ namespace DalnoLor.ViewModel
         {
             if (IsSelected == true)
             {
-                IconMovieOnSelectedVisibility = MediaType == eMediaType.Movie ? Visibility.Visible : Visibility.Hidden;
+                IconMovieOnSelectedVisibility = MediaType == eMediaType.kMovieType ? Visibility.Visible : Visibility.Hidden;
                 IconEditedOnSelectedVisibility = IsSomethingEdited ? Visibility.Visible : Visibility.Hidden;
                 IconMovieOnNotSelectedVisibility = Visibility.Hidden;
                 IconEditedOnNotSelectedVisibility = Visibility.Hidden;
             }
             else
             {
-                IconMovieOnNotSelectedVisibility = MediaType == eMediaType.Movie ? Visibility.Visible : Visibility.Hidden;
+                IconMovieOnNotSelectedVisibility = MediaType == eMediaType.kMovieType ? Visibility.Visible : Visibility.Hidden;
                 IconEditedOnNotSelectedVisibility = IsSomethingEdited ? Visibility.Visible : Visibility.Hidden;
                 IconMovieOnSelectedVisibility = Visibility.Hidden;
                 IconEditedOnSelectedVisibility = Visibility.Hidden;

@@ -368,7 +368,7 @@ namespace DalnoLor.ViewModel
 			//ファイルを開く
 			Model.LoadToPreviewObject(TargetFilePath);
 			//時間長
-			EndPosValue = Model.GetDuration(moviecreatormodel.eTargetObject.kTargetPreview);
+			EndPosValue = Model.GetDuration(moviecreatormodel.eTargetObject.kPreview);
 
 			int tFrameRate = Model.GetFrameRate(TargetFilePath); //動画のフレームレートを得る
 			long tFrameDurationValue;
@@ -474,7 +474,7 @@ namespace DalnoLor.ViewModel
 			{
 				Pause();
 			}
-			Model.Next(moviecreatormodel.eTargetObject.kTargetPreview);
+			Model.Next(moviecreatormodel.eTargetObject.kPreview);
 			CurrentPosValue = GetSeek();
 
 			//スライドショーでコーデックを使ってから、Playerを使うと、少し進んだ状態の座標から始まってしまう。
@@ -491,7 +491,7 @@ namespace DalnoLor.ViewModel
 			{
 				Pause();
 			}
-			Model.Prev(moviecreatormodel.eTargetObject.kTargetPreview);
+			Model.Prev(moviecreatormodel.eTargetObject.kPreview);
 			CurrentPosValue = GetSeek();
 			//スライドショーでコーデックを使ってから、Playerを使うと、少し進んだ状態の座標から始まってしまう。
 			if(CurrentPosValue < InPosValue)

@@ -11,8 +11,5 @@ namespace DalnoLor.ViewModel
 		kMainViewModel = 0,
 		kTrimViewModel,
 		kTextSetViewModel,
-		ePlayer = kMainViewModel,
-		eCapture = kTrimViewModel,
-		eExternal = kTextSetViewModel,
 	}
 }

@@ -39,7 +39,7 @@ namespace moviecreatormodel
             this.m_bWholeVolumeOn = true;
             this.m_bVideosVolumeOn = true;
             this.m_dDpiRatio = 1.0;
-            this.m_eTransitionStyle = eTransitionStyle.kStandard;
+            this.m_eTransitionStyle = eTransitionStyle.kTransitionStandard;
             this.m_eTimeSetting = eTimeSetting.kNormal;
             this.m_pobjMgr = Module1.CreateObjectManager();
             this.m_pobjMgrForExport = Module1.CreateObjectManager();

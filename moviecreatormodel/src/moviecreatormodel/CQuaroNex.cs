@@ -258,10 +258,10 @@ namespace moviecreatormodel
         public unsafe void TransitionChange(eTransitionStyle CurrentStyle)
         {
             // The style must be stored before ResetAllObjectTransition, because that method reads
-            // m_eTransitionStyle. Timelapse mode is on only for kTimelapse.
+            // m_eTransitionStyle. Timelapse mode is on only for kTimeLapse.
             this.m_eTransitionStyle = CurrentStyle;
             this.ResetAllObjectTransition();
-            Module1.SetTimelapseMode(this.m_pobjMgr, (eTransitionStyle.kTimelapse == CurrentStyle));
+            Module1.SetTimelapseMode(this.m_pobjMgr, (eTransitionStyle.kTimeLapse == CurrentStyle));
         }
         
         public unsafe void TimelapseImageDurationChange(int unDuration)
@@ -722,7 +722,7 @@ namespace moviecreatormodel
         /// </summary>
         private void ResetAllObjectTransition()
         {
-            if ((this.m_eTransitionStyle == eTransitionStyle.kStandard))
+            if ((this.m_eTransitionStyle == eTransitionStyle.kTransitionStandard))
             {
                 this.TransitionSet(false, eNorbelioTransition.kCut);
             }
@@ -740,7 +740,7 @@ namespace moviecreatormodel
                     }
                     else
                     {
-                        if ((this.m_eTransitionStyle == eTransitionStyle.kTimelapse))
+                        if ((this.m_eTransitionStyle == eTransitionStyle.kTimeLapse))
                         {
                             this.TransitionSet(false, eNorbelioTransition.kNone);
                         }
@@ -778,13 +778,13 @@ namespace moviecreatormodel
         {
             long inPos = this.m_iTrimmedIn;
             long outPos = this.m_iTrimmedOut;
-            if ((rangeTextDisp == eTextDispRange.kRange_Beginning))
+            if ((rangeTextDisp == eTextDispRange.kBeginning))
             {
                 outPos = (inPos + iTextDispDuration);
             }
             else
             {
-                if ((rangeTextDisp == eTextDispRange.kRange_Ending))
+                if ((rangeTextDisp == eTextDispRange.kEnding))
                 {
                     inPos = (outPos - iTextDispDuration);
                 }

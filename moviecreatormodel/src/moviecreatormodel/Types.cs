@@ -3,16 +3,15 @@ namespace moviecreatormodel
     using System;
 
     /// <summary>
-    /// Transition style. The shipped copies name each style in up to four ways; the names of one
-    /// style share one value (the combo index of the main window).
+    /// Transition style; the value is the combo index of the main window.
     /// </summary>
     public enum eTransitionStyle
     {
-        kStandard = 0, kTransitionStandard = 0, kHardCut = 0, eSTANDARD = 0,
-        kFadeinFadeout = 1, kCrossDissolve = 1, eFADE = 1,
-        kWipe = 2, eWIPE = 2,
-        kRandom = 3, eRANDOM = 3,
-        kTimelapse = 4, kTimeLapse = 4,
+        kTransitionStandard = 0,
+        kFadeinFadeout = 1,
+        kWipe = 2,
+        kRandom = 3,
+        kTimeLapse = 4,
     }
 
     /// <summary>
@@ -20,15 +19,15 @@ namespace moviecreatormodel
     /// </summary>
     public enum eTimeSetting
     {
-        kFast = 0, kTimeByAudioMin = 0,
-        kNormal = 1, kTimeByAudioMax = 1,
-        kSlow = 2, kTimeByVideo = 2,
-        kDurationAdjustBgm = 3, kBgmTimeByImages = 3,
-        kRepeat1 = 4, kTimelapsTimeByAudioMin = 4,
-        kRepeat2 = 5, kTimelapsTimeByAudioMax = 5,
-        kRepeat3 = 6, kTimelapsTimeByVideo = 6,
-        kRepeat5 = 7, kTimelapsTimeByImages = 7,
-        kRepeatAdjustBgm = 8, kBgmTimeByTimelapsImages = 8,
+        kFast = 0,
+        kNormal = 1,
+        kSlow = 2,
+        kDurationAdjustBgm = 3,
+        kRepeat1 = 4,
+        kRepeat2 = 5,
+        kRepeat3 = 6,
+        kRepeat5 = 7,
+        kRepeatAdjustBgm = 8,
     }
 
     /// <summary>
@@ -36,15 +35,15 @@ namespace moviecreatormodel
     /// </summary>
     public enum eTargetObject
     {
-        kTimeline = 0, ePlayer = 0, kStoryboard2Obj = 0,
-        kPreview = 1, kTargetPreview = 1, eCapture = 1,
+        kTimeline = 0,
+        kPreview = 1,
     }
 
     public enum eTextDispRange
     {
         kEntire = 0,
-        kBeginning = 1, kRange_Beginning = 1,
-        kEnding = 2, kRange_Ending = 2,
+        kBeginning = 1,
+        kEnding = 2,
         kNoSpecified = 3,
     }
 
@@ -58,17 +57,17 @@ namespace moviecreatormodel
     public enum eTextClipKind
     {
         kNone = 0,
-        kTitleClip = 1, Title = 1,
-        kTitleClipBgColor = 2, Ending = 2, ED = 2,
-        kMessageClip = 3, Message = 3, Comment = 3,
-        kOtherClip = 4, Other = 4,
+        kTitleClip = 1,
+        kTitleClipBgColor = 2,
+        kMessageClip = 3,
+        kOtherClip = 4,
     }
 
     public enum eMediaType
     {
         kNoType = 0,
-        kImageType = 1, IMAGE = 1, Picture = 1,
-        kMovieType = 2, Movie = 2,
+        kImageType = 1,
+        kMovieType = 2,
         kTextClip = 3,
     }
 
