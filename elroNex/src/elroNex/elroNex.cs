@@ -60,8 +60,7 @@ namespace elroNex
                 result = Module1.glog_app_open((uint)m_iProductId);
                 // Only a native result of 0 marks the log open; any other result leaves the flag
                 // false, so the next call tries again.
-                bool opened = (result == 0);
-                m_bGLogOpened = opened;
+                m_bGLogOpened = (result == 0);
                 return result;
             }
             return result;
