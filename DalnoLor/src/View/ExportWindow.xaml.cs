@@ -197,8 +197,8 @@ namespace DalnoLor.View
         /// </summary>
         private char[] InvalidFileNameChars = new char[] { '\\', '/', ':', '*', '?', '<', '>', '|', '"' };
 
-        public ExportWindow( eExportType e = eExportType.eExportCreate,
-                             long d = 0,
+        public ExportWindow( eExportType exportType = eExportType.eExportCreate,
+                             long timelineDuration = 0,
                              MainWindow parent = null,
                              bool isIncludeImage = false)
         {
@@ -211,9 +211,9 @@ namespace DalnoLor.View
             InitializeStrings();
 
             // エクスポート種別取得
-            this.ExportType = e;
+            this.ExportType = exportType;
             // タイムライン総再生時間を記憶
-            this.TimelineDuration = d;
+            this.TimelineDuration = timelineDuration;
             // 親を記憶
             this.ParentMainWindow = parent;
             // GOP長が変化しうるような高速処理を許可する

@@ -87,8 +87,8 @@ namespace DalnoLor.View
             // Selecting the first row on load enables the restore button at once.
             if (listRestoreSettings.HasItems == true)
             {
-                RestoreItem item1 = listRestoreSettings.Items[0] as RestoreItem;
-                listRestoreSettings.SelectedItem = item1;
+                RestoreItem firstItem = listRestoreSettings.Items[0] as RestoreItem;
+                listRestoreSettings.SelectedItem = firstItem;
             }
         }
 

@@ -538,11 +538,11 @@ namespace DalnoLor.ViewModel
                         }
                         else {
                             bool bCorrectFile = true;
-                            DalnoLor.View.AudioItem item2 = new DalnoLor.View.AudioItem( item.path, ref bCorrectFile, item.bSample);
-                            item2.chkbAudioSwitch.IsChecked = item.bOn;
+                            DalnoLor.View.AudioItem audioItem = new DalnoLor.View.AudioItem( item.path, ref bCorrectFile, item.bSample);
+                            audioItem.chkbAudioSwitch.IsChecked = item.bOn;
 
                             this.IsInitialAddAudio = true;
-                            this.audioCollection.Add(item2);
+                            this.audioCollection.Add(audioItem);
                         }
                     }
 
