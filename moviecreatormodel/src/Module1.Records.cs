@@ -124,8 +124,8 @@ internal unsafe partial class Module1
 
     internal static uint LockRecordAt(nikonxml.CNorbelioRecordManager* h, int index, bool bLock)
     {
-        // RecordNotFound is what the caller gets when no record exists at the index. Otherwise the result of
-        // the lock call is passed back unchanged.
+        // RecordNotFound is what the caller gets when no record exists at the index. Otherwise the
+        // result of the lock call is passed back unchanged.
         uint result = RecordNotFound;
         nikonxml.CNorbelioRecordRoot* record = fwy(h, index);
         if (record != null)
