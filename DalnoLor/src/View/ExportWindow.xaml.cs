@@ -40,9 +40,9 @@ namespace DalnoLor.View
             // and close button off the title bar. Closing then goes through the dialog's own
             // buttons.
             IntPtr hWnd = new WindowInteropHelper(this).Handle;
-            int temp = GetWindowLong(hWnd, GWL_STYLE);
-            temp &= ~(WS_SYSMENU);
-            SetWindowLong(hWnd, GWL_STYLE, temp);
+            int style = GetWindowLong(hWnd, GWL_STYLE);
+            style &= ~(WS_SYSMENU);
+            SetWindowLong(hWnd, GWL_STYLE, style);
         }
         #endregion protected メソッド
         #endregion ダイアログスタイル設定
@@ -533,13 +533,13 @@ namespace DalnoLor.View
                 {
                     // Only the PC style may use the high frame rate. The video site and social
                     // network styles always pass false.
-                    int temp = Model.GetSuitableFrameRate(this.IsAllowHighFps);
-                    this.txtFrameRate.Text = this.GetFrameRateText( temp );
+                    int frameRate = Model.GetSuitableFrameRate(this.IsAllowHighFps);
+                    this.txtFrameRate.Text = this.GetFrameRateText( frameRate );
                 }
                 else if (selectedText == this.STYLE_YT || selectedText == this.STYLE_SNS)
                 {
-                    int temp = Model.GetSuitableFrameRate(false);
-                    this.txtFrameRate.Text = this.GetFrameRateText(temp);
+                    int frameRate = Model.GetSuitableFrameRate(false);
+                    this.txtFrameRate.Text = this.GetFrameRateText(frameRate);
                 }
                 // UI設定
                 this.txtFormat.Visibility = Visibility.Visible;
