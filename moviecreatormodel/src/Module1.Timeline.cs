@@ -1,8 +1,4 @@
-using System;
-using System.Xml.XPath;
-using System.Xml.Schema;
 using System.Runtime.InteropServices;
-using System.Security;
 
 internal partial class Module1
 {

@@ -1,13 +1,8 @@
 namespace DalnoLor.View
 {
     using System;
-    using System.Windows;
-    using System.Windows.Controls;
-    using System.Windows.Interop;
     using System.Windows.Forms.Integration;
-    using System.Windows.Forms;
 
-    using DalnoLor;
 
     /// <summary>
     /// Hosts a Windows Forms child and forwards its playback events and size changes to the parent

@@ -1,6 +1,5 @@
 using telviTo;
 using moviecreatormodel;
-using DalnoLor.CustomControl;
 using DalnoLor.MiscUtility;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,5 @@
 using System.Runtime.InteropServices;
 
-using DalnoLor.MiscUtility;
-using WMPLib;
 
 namespace DalnoLor.View
 {

@@ -2,12 +2,10 @@ namespace DalnoLor.View
 {
     using System;
     using System.Windows;
-    using System.Windows.Controls;
     using System.Windows.Interop;
 
     using System.Runtime.InteropServices;
 
-    using DalnoLor;
     using DalnoLor.ViewModel;
 
     /// <summary>

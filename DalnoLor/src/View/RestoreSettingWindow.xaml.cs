@@ -1,6 +1,5 @@
 namespace DalnoLor.View
 {
-    using System.Text;
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Input;

@@ -1,9 +1,4 @@
 using System;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using DalnoLor.CustomControl;
-using DalnoLor.ViewModel;
 
 namespace DalnoLor.View
 {

@@ -1,10 +1,7 @@
 using System;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Interop;
-using DalnoLor.CustomControl;
-using DalnoLor.ViewModel;
 
 namespace DalnoLor.View
 {

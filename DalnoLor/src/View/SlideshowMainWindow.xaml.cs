@@ -6,12 +6,9 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Interop;
-using System.Windows.Media;
 using System.Windows.Threading;
 using System.Collections.Generic;
 // Forms提供
-using System.Drawing;
-using System.Windows.Forms;
 
 namespace DalnoLor.View
 {

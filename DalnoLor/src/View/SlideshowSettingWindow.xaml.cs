@@ -3,7 +3,6 @@ using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using DalnoLor.CustomControl;
 using DalnoLor.MiscUtility;
 using System.Windows.Interop;
 

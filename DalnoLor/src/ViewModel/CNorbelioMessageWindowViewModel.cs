@@ -1,5 +1,4 @@
 using System;
-using System.Text;
 
 using System.Runtime.InteropServices;
 
@@ -8,7 +7,6 @@ using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Input;
 
-using System.Drawing;
 using System.Windows.Media.Imaging;
 
 using DalnoLor.View;

@@ -1,10 +1,6 @@
 using System.Windows;
-using System.Windows.Threading;
 
-using moviecreatormodel;
 
-using DalnoLor.MiscUtility;
-using DalnoLor.View;
 
 namespace DalnoLor.ViewModel
 {

@@ -4,7 +4,6 @@ using System.Windows.Media.Imaging;
 using System.IO;
 
 using DalnoLor.MiscUtility;
-using moviecreatormodel;
 
 namespace DalnoLor.ViewModel
 {

@@ -1,8 +1,5 @@
-using System.Windows;
 
-using DalnoLor.MiscUtility;
 using DalnoLor.View;
-using moviecreatormodel;
 
 namespace DalnoLor.ViewModel
 {

@@ -2,7 +2,6 @@ using System;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
-using nikonslideshow;
 
 namespace moviecreatormodel
 {

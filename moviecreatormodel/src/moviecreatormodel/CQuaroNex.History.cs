@@ -2,7 +2,6 @@ namespace moviecreatormodel
 {
     using System;
     using System.Collections.Generic;
-    using System.Globalization;
     using System.Xml.Linq;
     using nikonmoviemaker;
     using nikonxml;

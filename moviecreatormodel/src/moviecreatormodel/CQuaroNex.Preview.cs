@@ -1,7 +1,6 @@
 namespace moviecreatormodel
 {
     using System;
-    using nikonmedia;
     using nikonmoviemaker;
 
     public partial class CQuaroNex

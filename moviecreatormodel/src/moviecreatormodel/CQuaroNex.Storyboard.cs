@@ -4,7 +4,6 @@ namespace moviecreatormodel
     using System.Collections.Generic;
     using nikonmedia;
     using nikonmoviemaker;
-    using nikonxml;
 
     public partial class CQuaroNex
     {
